@@ -1,0 +1,7 @@
+namespace Quest.Compare.General.Sys
+{
+    /// <summary>
+    /// Work item for a pool thread; it takes and returns untyped state.
+    /// </summary>
+    public delegate object PoolThreadProcedure(object oParams);
+}
