@@ -7,7 +7,7 @@ namespace  Quest.Compare.General.Sys
     /// May define an internal tree structure with siblings and children as the file structure requires.
     /// May use the specified offsets or not depending on the context.
     /// </summary>
-    public class CNSOffsetBlock : CNSNamedObject,
+    public class CNSOffsetBlock : NamedObject,
                                 ICNSOffsetBlock
     {
         /// <summary>

@@ -277,7 +277,7 @@ namespace Quest.Compare.General.Sys
                 RenameKey(registryKey, newKeyName);
         }
 
-        public static void SetValue(string keyName, string valueName, int valueType, object valueData)
+        public static void SetValue(string keyName, string valueName, RegistryValueKind valueType, object valueData)
         {
             if (RegistryWrapper.TraceEnabled)
                 RegistryWrapper.Trace("Setting key " + keyName + ", value " + valueName);

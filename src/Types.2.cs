@@ -4,4 +4,5 @@ namespace Quest.Compare.General.Sys
     /// Work item for a pool thread; it takes and returns untyped state.
     /// </summary>
     public delegate object PoolThreadProcedure(object oParams);
+    public delegate void ThreadProcEndEventHandler(object sender, ThreadProcEndEventArgs e);
 }

@@ -1,0 +1,54 @@
+using System;
+using System.Threading;
+using Quest.Compare.General.Sys;
+using Quest.Compare.General.SysInterfaces;
+
+namespace Quest.Compare.General.Sys.Example
+{
+    /// <summary>
+    /// Uses the library the way a caller would and prints what it gives.
+    /// </summary>
+    public static class Program
+    {
+        private class CountCommand : ProgressiveCommand
+        {
+            public CountCommand(params object[] aoCmdData) : base(aoCmdData)
+            {
+            }
+
+            protected override ExecuteResult CommandExecution(ICommandQueue icmdqueue)
+            {
+                Console.WriteLine("command runs with " + GetCommandAgrs()[0]);
+                return ExecuteResult.CommandSuccessful;
+            }
+        }
+
+        public static void Main()
+        {
+            // Job 1: a command queue on its worker thread.
+            using (CommandQueue cmdqueue = new CommandQueue("example"))
+            {
+                ManualResetEvent eventEmpty = new ManualResetEvent(false);
+                cmdqueue.QueueEmpty += delegate { eventEmpty.Set(); };
+                CountCommand cmd = new CountCommand("data");
+                cmd.Stop += (s, e) => Console.WriteLine("command stopped, error: " + (e.ErrorException == null ? "none" : e.ErrorException.Message));
+                cmdqueue.Open();
+                cmdqueue.Enqueue(cmd);
+                eventEmpty.WaitOne(10000);
+                Console.WriteLine("state: " + cmd.GetState().GetType().Name);
+            }
+
+            // Job 12: edit distance of two strings.
+            int[] anFirst, anSecond;
+            string sFirst = "kitten", sSecond = "sitting";
+            int nDistance = StrCompareByWagner.Compare(ref sFirst, ref sSecond, 1, out anFirst, out anSecond);
+            Console.WriteLine("distance kitten/sitting: " + nDistance);
+
+            // Job 14: sizes as text.
+            Console.WriteLine("3 MB as text: " + TextWorker.IntToKbOrMb(3 * 1024 * 1024));
+
+            // Job 10: the error text with its level headers.
+            Console.WriteLine(ErrorSystem.GetFullExceptionText(new InvalidOperationException("outer", new Exception("inner"))));
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Quest.Compare.General.SysInterfaces
+{
+    /// <summary>
+    /// Queue that runs logical commands; a running command gets it to queue further commands.
+    /// Disposing it drops the waiting commands and ends its worker.
+    /// </summary>
+    public interface ICommandQueue : IDisposable
+    {
+        void Enqueue(object obj);
+    }
+}

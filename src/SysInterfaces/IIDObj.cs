@@ -1,0 +1,12 @@
+namespace Quest.Compare.General.SysInterfaces
+{
+    /// <summary>
+    /// Object with an integer ID.
+    /// </summary>
+    public interface IIDObj
+    {
+        int GetID();
+
+        int SetID(int value);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Quest.Compare.General.SysInterfaces
+{
+    /// <summary>
+    /// Auto-ID collection whose items are found by name.
+    /// </summary>
+    public interface INamedAutoCollection : ISortedListAuto
+    {
+        IIDObj GetByName(string sFullName);
+
+        bool ContainsName(string sFullName);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Quest.Compare.General.SysInterfaces
+{
+    /// <summary>
+    /// Command that reports its progress.
+    /// </summary>
+    public interface IProgressiveCommand : ISafeCommand
+    {
+        ICommandProgress GetProgress();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections;
+
+namespace Quest.Compare.General.SysInterfaces
+{
+    /// <summary>
+    /// Advanced queue.
+    /// </summary>
+    public interface IQueueAdv : ICollection
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Quest.Compare.General.SysInterfaces
+{
+    /// <summary>
+    /// Object that carries a value.
+    /// </summary>
+    public interface IValued<T>
+    {
+        T Value { get; }
+    }
+}
