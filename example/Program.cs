@@ -47,6 +47,15 @@ namespace Quest.Compare.General.Sys.Example
             // Job 14: sizes as text.
             Console.WriteLine("3 MB as text: " + TextWorker.IntToKbOrMb(3 * 1024 * 1024));
 
+            // Jobs 16, 17 and 19: a key written by its text, read with its raw type and exported.
+            string sKey = @"HKEY_CURRENT_USER\Software\QuestSysExample";
+            RegistryHelperA.SetValue(sKey, "Greeting", "hello", true);
+            int nType;
+            Console.WriteLine("registry value: " + RegistryHelper.QueryValue(sKey, "Greeting", out nType) + " (type " + nType + ")");
+            using (Microsoft.Win32.RegistryKey registryKey = RegistryHelper.OpenKey(sKey))
+                Console.WriteLine("exported: " + RegistryXmlExporter.Export(registryKey));
+            RegistryHelperA.DeleteKey(sKey, true);
+
             // Job 10: the error text with its level headers.
             Console.WriteLine(ErrorSystem.GetFullExceptionText(new InvalidOperationException("outer", new Exception("inner"))));
         }

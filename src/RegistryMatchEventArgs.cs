@@ -56,7 +56,7 @@ namespace Quest.Compare.General.Sys
       this.keyName = keyName;
       this.valueName = valueName;
       this.valueData = valueData;
-      matchType = MatchType.DataMatch;
+      matchType = valueData != null ? MatchType.DataMatch : valueName != null ? MatchType.ValueMatch : MatchType.KeyMatch;
     }
   }
 }
