@@ -56,7 +56,7 @@ namespace Quest.Compare.General.Sys
             else
                 strFullFilename =
                     Path.GetDirectoryName(assembly.Location);
-            SerializeObjects(strFullFilename, ienumerable);
+            SerializeObjects(Path.ChangeExtension(strFullFilename + '\\', "bin"), ienumerable);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace Quest.Compare.General.Sys
             else
                 strFullFilename =
                     Path.GetDirectoryName(assembly.Location);
-            return DeserializeObjects(strFullFilename);
+            return DeserializeObjects(Path.ChangeExtension(strFullFilename + '\\', "bin"));
         }
 
         /// <summary>

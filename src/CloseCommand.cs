@@ -8,11 +8,11 @@ namespace Quest.Compare.General.Sys
     public class CloseCommand : LogicalCommand
     {
         /// <summary>
-        /// Performs no work and always reports success.
+        /// Performs no work and asks the queue to close.
         /// </summary>
         public override ExecuteResult ExecuteCommand( ICommandQueue icmdqueue )
         {
-            ExecuteResult er = ExecuteResult.CommandSuccessful;
+            ExecuteResult er = ExecuteResult.CloseCommandQueue;
 
             return er;
         }

@@ -653,12 +653,10 @@ namespace Quest.Compare.General.Sys
         {
             lock (this.SyncRoot)
             {
-                // A close result clears all the rest, and 0 is returned so later calls in the loop
-                // do not close again.
+                // A close result clears all the rest and is returned, so the worker leaves its loop.
                 if (executeresult == ExecuteResult.CloseCommandQueue)
                 {
                     this.Clear();
-                    executeresult = (ExecuteResult) 0;
                 }
                 else
                 {

@@ -86,6 +86,8 @@ namespace Quest.Compare.General.Sys
             // Each delegate in the invocation list runs as its own task, so a multicast delegate
             // gives several tasks.
             Delegate[] adgl = m_poolthreadprocDglt.GetInvocationList();
+            // Every task is counted before any starts, so none can end before all are counted.
+            Interlocked.Add(ref this.m_TasksCount, adgl.Length);
             for (int nCount = 0; nCount < adgl.Length; nCount++)
             {
                 // Task i gets parameter i; past the end of the array it gets parameter 0, but only
@@ -106,12 +108,12 @@ namespace Quest.Compare.General.Sys
                     tphStart.BeginInvoke(
                         (PoolThreadProcedure)adgl[nCount], nParam,
                         new AsyncCallback(ThreadEndCallback), nCount);
-                    // The count is raised after BeginInvoke; a task that finishes very quickly can
-                    // bring it to zero first, and CheckComplete then fires early.
-                    Interlocked.Increment(ref this.m_TasksCount);
                 }
                 catch
-                { } // If tasks count is zero on exit the dialog breaks after first task evnt if other are running.
+                {
+                    // A task that did not start is not counted.
+                    Interlocked.Decrement(ref this.m_TasksCount);
+                } // If tasks count is zero on exit the dialog breaks after first task evnt if other are running.
             }
             // With no delegates, or with every start failed, the count stays at zero and the event
             // is raised right away.

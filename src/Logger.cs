@@ -266,8 +266,8 @@ namespace Quest.Compare.General.Sys
 				{
 					if (File.Exists(sFileName))
 					{
-						// File.Create empties the log, but the returned stream is left open.
-						File.Create(sFileName);
+						// File.Create empties the log; its stream is closed so later writes can open the file.
+						File.Create(sFileName).Close();
 					}
 
 					return;

@@ -85,6 +85,7 @@ namespace Quest.Compare.General.Sys
         throw new ArgumentException("Parameter has to be Element or one derived from", "oValue");
       
       int nID = elem.SetID((int)base.Add(elem));
+      m_hashtableNames[elem.Name] = nID;
       return nID;
     }
 

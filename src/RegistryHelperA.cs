@@ -187,17 +187,16 @@ namespace Quest.Compare.General.Sys
     }
 
     /// <summary>
-    /// The full key string is trimmed, but the backslash position is taken from the untrimmed
-    /// string, so leading spaces shift the cut.
+    /// The full key string is trimmed, and the backslash position is taken from the trimmed string.
     /// </summary>
     private static string baseKey(string Key)
     {
-      return Key.Trim().Substring(0, Key.IndexOf("\\"));
+      return Key.Trim().Substring(0, Key.Trim().IndexOf("\\"));
     }
 
     private static string subKey(string Key)
     {
-      string sBase = Key.Trim().Substring(0, Key.IndexOf("\\"));
+      string sBase = Key.Trim().Substring(0, Key.Trim().IndexOf("\\"));
       return Key.Trim().Substring((sBase.Length + 1));
     }
 

@@ -31,13 +31,12 @@ namespace Quest.Compare.General.Sys
         int nSkipped = 0;
         if (nIndex >= 0)
         {
-          // The loop steps one past each match it counts, so a larger order number can land on an
-          // entry that comes after the match.
+          // Steps on to each later match until nOrderNumber of them are passed.
           while (nIndex < Count && nSkipped < nOrderNumber)
           {
-            if (oValue.Equals(GetByIndex(nIndex)))
-              nSkipped++;
             nIndex++;
+            if (nIndex < Count && oValue.Equals(GetByIndex(nIndex)))
+              nSkipped++;
           }
         }
 

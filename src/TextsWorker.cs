@@ -1126,8 +1126,8 @@ namespace Quest.Compare.General.Sys
 
         public int GetItemFirst(int nPos)
         {
-            // nPos is an item index. The conversion helper is given it as it is.
-            return (ConvertHelper.ByteArrayToInt32(ref m_txtadaptorFirst.m_abyteID, nPos));
+            // nPos is an item index; its ID starts at byte nPos * 4.
+            return (ConvertHelper.ByteArrayToInt32(ref m_txtadaptorFirst.m_abyteID, nPos * TypeHelper.TypeSizeof.Int32Size));
         }
         
         public int GetItemSecond(int nPos, ref int nTextPos, ref int nLength)
@@ -1144,7 +1144,7 @@ namespace Quest.Compare.General.Sys
 
         public int GetItemSecond(int nPos)
         {
-            return (ConvertHelper.ByteArrayToInt32(ref m_txtadaptorSecond.m_abyteID, nPos));
+            return (ConvertHelper.ByteArrayToInt32(ref m_txtadaptorSecond.m_abyteID, nPos * TypeHelper.TypeSizeof.Int32Size));
         }
 
         public bool SearchItemPrepareFirst(string sSearch)
