@@ -81,6 +81,11 @@ namespace Quest.Compare.General.Sys.Tests
                 Assert.Equal("sync", cmdFailing.GetException().Message);
 
                 Assert.Throws<ArgumentException>(() => cmdqueue.Enqueue("not a command"));
+
+                // A close result in sync mode closes the queue at once.
+                cmdqueue.Enqueue(new WorkCommand(() => ExecuteResult.CloseCommandQueue));
+                Assert.Null(cmdqueue.CommandThread);
+                Assert.Same(cmdFailing, cmdqueue.LastExecutedCommand);
             }
         }
 
@@ -145,6 +150,47 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.True(bCanceledInStop);
             Assert.IsType<ThreadAbortException>(cmdLong.GetException());
             Assert.True(bNextRan);
+        }
+
+        [Fact]
+        public void CloseAndDisposeEndTheWorker()
+        {
+            CommandQueue cmdqueueClosed = new CommandQueue();
+            cmdqueueClosed.Open();
+            Thread threadClosed = cmdqueueClosed.CommandThread;
+            cmdqueueClosed.Close();
+            Assert.True(threadClosed.Join(10000));
+
+            bool bRan = false;
+            CommandQueue cmdqueueDisposed = new CommandQueue();
+            cmdqueueDisposed.Open();
+            Thread threadDisposed = cmdqueueDisposed.CommandThread;
+            RunAsync(cmdqueueDisposed, new WorkCommand(() => { bRan = true; return ExecuteResult.CommandSuccessful; }));
+            cmdqueueDisposed.Dispose();
+            Assert.True(threadDisposed.Join(10000));
+            Assert.True(bRan);
+        }
+
+        [Fact]
+        public void CloseCommandQueueResultDropsTheWaitingCommands()
+        {
+            ManualResetEvent eventGo = new ManualResetEvent(false);
+            WorkCommand cmdClosing = new WorkCommand(() => { eventGo.WaitOne(10000); return ExecuteResult.CloseCommandQueue; });
+            WorkCommand cmdDropped = new WorkCommand(() => ExecuteResult.CommandSuccessful);
+            using (CommandQueue cmdqueue = new CommandQueue())
+            {
+                ManualResetEvent eventEmpty = new ManualResetEvent(false);
+                cmdqueue.QueueEmpty += delegate { eventEmpty.Set(); };
+                cmdqueue.Open();
+                cmdqueue.Enqueue(cmdClosing);
+                cmdqueue.Enqueue(cmdDropped);
+                eventGo.Set();
+                Assert.True(eventEmpty.WaitOne(10000));
+                Assert.Empty(cmdqueue);
+            }
+
+            Assert.IsType<SuccessState>(cmdClosing.GetState());
+            Assert.IsType<WaitState>(cmdDropped.GetState());
         }
     }
 }

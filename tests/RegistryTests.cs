@@ -31,6 +31,8 @@ namespace Quest.Compare.General.Sys.Tests
 
             Assert.True(RegistryHelperA.KeyExists(m_sKey + @"\Sub"));
             Assert.Equal("text", RegistryHelperA.GetValue(m_sKey + @"\Sub", "Name"));
+            // Leading spaces are trimmed before the hive name is cut off.
+            Assert.True(RegistryHelperA.KeyExists("  " + m_sKey + @"\Sub"));
             Assert.Equal("7", RegistryHelperA.GetValue(m_sKey, "Count"));
             Assert.Equal("none", RegistryHelperA.GetValue(m_sKey, "Missing", "none"));
             Assert.Equal(new[] { "sub" }, RegistryHelperA.GetSubKeyNames(m_sKey).Select(s => s.ToLowerInvariant()));
@@ -205,6 +207,8 @@ namespace Quest.Compare.General.Sys.Tests
 
             RegistryHelperA.SetValue(m_sKey, "v", "1");
             Assert.True(eventChanged.WaitOne(5000));
+            // The watch is armed again after each event; a change before that is not seen.
+            Thread.Sleep(300);
             RegistryHelperA.SetValue(m_sKey + @"\Sub", "v", "2", true);
             Assert.True(eventChanged.WaitOne(5000));
 
