@@ -174,8 +174,9 @@ namespace Quest.Compare.General.Sys
                 }
 
                 // When called from Dispose the command queue should stop sending event immediately.
-                // so we have to force the background thread to close.
-                if (bDisposing)
+                // so we have to force the background thread to close. On the worker itself (a
+                // CloseCommandQueue result) nothing is forced: it leaves its loop after OnClose.
+                if (bDisposing && Thread.CurrentThread != this.m_thread)
                 {
                     // If there is a command in progress it canceled by DequeueCurrentCommand.
                     // It could be the case that there is a block in the queue that doesn't stop the BackgroundThread.

@@ -74,7 +74,7 @@ namespace Quest.Compare.General.Sys
 
 		/// <summary>
 		/// Moves the command to its end state (CancelState when canceled, ErrorState when it holds
-		/// an exception, else SuccessState), raises Stop and returns the result it was given.
+		/// an exception or the result is -1 because the command threw, else SuccessState), raises Stop and returns the result it was given.
 		/// </summary>
 		public virtual ExecuteResult StopCommand( ExecuteResult executeresult )
 		{
@@ -83,7 +83,7 @@ namespace Quest.Compare.General.Sys
 			{
 				SetState( CancelState.GetIntstanse() );
 			}
-			else if( isafestate != null && isafestate.GetException() != null )
+			else if( isafestate != null && ( isafestate.GetException() != null || executeresult == (ExecuteResult) (-1) ) )
 			{
 				SetState( ErrorState.GetIntstanse( isafestate ) );
 			}

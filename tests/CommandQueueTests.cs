@@ -59,6 +59,26 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.Equal(new[] { "start", "stop:boom:False" }, lstEvents);
         }
 
+        private class PlainCommand : LogicalCommand
+        {
+            protected override ExecuteResult CommandExecution(ICommandQueue icmdqueue)
+            {
+                throw new InvalidOperationException("plain");
+            }
+        }
+
+        [Fact]
+        public void PlainCommandThatThrowsEndsInErrorState()
+        {
+            PlainCommand cmd = new PlainCommand();
+            using (CommandQueue cmdqueue = new CommandQueue())
+            {
+                RunAsync(cmdqueue, cmd);
+            }
+
+            Assert.IsType<ErrorState>(cmd.GetState());
+        }
+
         [Fact]
         public void SyncModeRunsAtOnceOnTheCallersThread()
         {
@@ -177,20 +197,23 @@ namespace Quest.Compare.General.Sys.Tests
             ManualResetEvent eventGo = new ManualResetEvent(false);
             WorkCommand cmdClosing = new WorkCommand(() => { eventGo.WaitOne(10000); return ExecuteResult.CloseCommandQueue; });
             WorkCommand cmdDropped = new WorkCommand(() => ExecuteResult.CommandSuccessful);
+            bool bLaterRan = false;
             using (CommandQueue cmdqueue = new CommandQueue())
             {
-                ManualResetEvent eventEmpty = new ManualResetEvent(false);
-                cmdqueue.QueueEmpty += delegate { eventEmpty.Set(); };
                 cmdqueue.Open();
+                Thread thread = cmdqueue.CommandThread;
                 cmdqueue.Enqueue(cmdClosing);
                 cmdqueue.Enqueue(cmdDropped);
                 eventGo.Set();
-                Assert.True(eventEmpty.WaitOne(10000));
+                Assert.True(thread.Join(10000));
                 Assert.Empty(cmdqueue);
+                cmdqueue.Enqueue(new WorkCommand(() => { bLaterRan = true; return ExecuteResult.CommandSuccessful; }));
+                Thread.Sleep(200);
             }
 
             Assert.IsType<SuccessState>(cmdClosing.GetState());
             Assert.IsType<WaitState>(cmdDropped.GetState());
+            Assert.False(bLaterRan);
         }
     }
 }
