@@ -39,7 +39,7 @@ namespace Quest.Compare.General.Sys
             sbAssemblies.Replace(".", @"\.");
 
             // example: declarative<sourceallpl, WorkerCore, Version=1.0.0.0, Culture=neutral, PublicKeyToken=d889c1b946a4a5ef>
-            m_regexAssembliesReplacer = new Regex(string.Format(@"(?<assembly>{0}),.*?PublicKeyToken=(null|.{{16}})", sbAssemblies), RegexOptions.ExplicitCapture);
+            m_regexAssembliesReplacer = new Regex(string.Format(@"(?<![\w.])(?<assembly>{0}),.*?PublicKeyToken=(null|.{{16}})", sbAssemblies), RegexOptions.ExplicitCapture);
         }
 
         private string MatchEvaluatorAssemblies(Match match)

@@ -90,10 +90,21 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.Equal(typeof(SerializedSample), binder.BindToType(sOldVersion, typeof(SerializedSample).FullName));
             Assert.Equal(typeof(List<SerializedSample>), binder.BindToType(typeof(List<>).Assembly.FullName,
                 "System.Collections.Generic.List`1[[" + typeof(SerializedSample).FullName + ", " + sOldVersion + "]]"));
+            // A type name that ends in the assembly name keeps its own name.
+            Assert.Equal(typeof(List<J02Quest.Compare.General.Sys.Tests>), binder.BindToType(typeof(List<>).Assembly.FullName,
+                "System.Collections.Generic.List`1[[" + typeof(J02Quest.Compare.General.Sys.Tests).FullName + ", " + sOldVersion + "]]"));
 
             Assert.Equal(typeof(SerializedSample), new CloneDeserializationBinder<SerializedSample>().BindToType(sOldVersion, typeof(SerializedSample).FullName));
             Assert.Equal(typeof(SerializedSample), new CloneDeserializationBinderByType(typeof(SerializedSample)).BindToType(sOldVersion, typeof(SerializedSample).FullName));
             Assert.Equal(typeof(string), new CloneDeserializationBinderByType(typeof(SerializedSample)).BindToType(typeof(string).Assembly.FullName, "System.String"));
         }
+    }
+}
+
+namespace J02Quest.Compare.General.Sys
+{
+    /// <summary>A type whose full name ends in the test assembly's name.</summary>
+    public class Tests
+    {
     }
 }
