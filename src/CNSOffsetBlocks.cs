@@ -83,7 +83,8 @@ namespace Quest.Compare.General.Sys
     /// <returns>Starting offset of the offset block</returns>
     public virtual int GetStartOffsetOfValue(ICNSOffsetBlock ioffsetblock)
     {
-      int n = IndexOfKey(this.KeyOfValue(ioffsetblock, 0));
+      object oKey = this.KeyOfValue(ioffsetblock, 0);
+      int n = (oKey == null) ? -1 : IndexOfKey(oKey);
       if (n == 0)
         return 0;
       else if (n > 0)

@@ -36,6 +36,7 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.False(ioffsetblockA.Modified);
 
             Assert.Equal(-1, new CNSOffsetBlock(null, "alone").GetStartOffset());
+            Assert.Equal(-1, cnsoffsetblocks.GetStartOffsetOfValue(new CNSOffsetBlocks().AddBlock(5, "other")));
         }
     }
 }
