@@ -97,7 +97,7 @@ namespace Quest.Compare.General.Sys
         // Found keys outside the window are returned as -(index+1), i.e. the bitwise complement of
         // their index.
         if ((i = isortedlistadv.IndexOfKey(oKey)) < nIndexStart || 
-          i > (nIndexStart + nLength))
+          i >= (nIndexStart + nLength))
         {
           i++;
           return -i;

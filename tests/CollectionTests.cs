@@ -35,6 +35,7 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.Equal(1, sortedlistadv.Search(1, 2, 20));
             // A key found outside the window gives the complement of its index.
             Assert.Equal(~1, sortedlistadv.Search(2, 1, 20));
+            Assert.Equal(~3, sortedlistadv.Search(1, 2, 40));
             // A missing key gives the complement of the next larger key's index.
             Assert.Equal(~3, sortedlistadv.Search(0, -1, 35));
             // With no larger key in the window, the complement of the window's end.
