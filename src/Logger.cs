@@ -180,6 +180,7 @@ namespace Quest.Compare.General.Sys
                 string Str = DateTime.Now + "; " + m_sApplicationName + "; " + UnitName + "; " + Level + "; " + Message;
                 // записал в файл строку сообщения
                 wIS.WriteLine(Str);
+                wIS.Flush();
                 
                 // получаю размер файла
                 long len = fIS.Length;

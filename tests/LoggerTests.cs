@@ -57,5 +57,17 @@ namespace Quest.Compare.General.Sys.Tests
             logger.Write("after");
             Assert.Contains("after", Read(logger));
         }
+
+        [Fact]
+        public void MaxSizeIsKeptByTheWriteThatPassesIt()
+        {
+            Logger logger = new Logger("App", m_sFolder, "log.txt");
+            logger.SetMaxLogfileSize(20);
+            for (int nI = 0; nI < 300; nI++)
+            {
+                logger.Write("line " + nI);
+                Assert.True(new FileInfo(logger.FullName).Length <= 20 * 1024);
+            }
+        }
     }
 }
