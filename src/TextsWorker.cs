@@ -153,8 +153,8 @@ namespace Quest.Compare.General.Sys
                     "(--.*?\\z)|" +
                     @"(/\*.*?\*/)|" +
                     "('.*?')|" +
-                    @"((?<=\[)((.*?\]\].*?){2,}|(.+?))(?=\]))" +
-                    (bMatchWholeWord ? @"|(\w" + sExpression + @")|(" + sExpression + @"\w)" : string.Empty) +
+                    @"((?<=\[)(\]\]|[^\]])+(?=\]))" +
+                    (bMatchWholeWord ? @"|(\w(?:" + sExpression + @"))|((?:" + sExpression + @")\w)" : string.Empty) +
                     "|(?<match>" + sExpression + ")" 
                     , ropts);
                 
@@ -625,9 +625,9 @@ namespace Quest.Compare.General.Sys
             int nOutParameter2  = (nOutParameter1/(2*Marshal.SizeOf(typeof(byte))));
             nOutParameter2 = (nOutParameter2 >> nRoundBase) << nRoundBase;
             // The first line holds nFirstRawDifference bytes more or fewer than the later lines.
-            // It is raised to at least nCharsMinimumEstimate, which here counts bytes.
+            // It is raised to at least the bytes that nCharsMinimumEstimate hex digits hold.
             int nOutParameter3  = nOutParameter2 + nFirstRawDifference;
-            if (nOutParameter3 < nCharsMinimumEstimate) nOutParameter3 = nCharsMinimumEstimate;
+            if (nOutParameter3 < nCharsMinimumEstimate/(2*Marshal.SizeOf(typeof(byte)))) nOutParameter3 = nCharsMinimumEstimate/(2*Marshal.SizeOf(typeof(byte)));
             // This is an estimate of one postfix per line break. If it comes out negative because
             // the data is short, StringBuilder throws.
             nOutCharsCount      = nOutCharsCount + (((bytes.Length - nOutParameter3)/nOutParameter2 + 1) * sDivisionPostfix.Length);
@@ -715,14 +715,13 @@ namespace Quest.Compare.General.Sys
                 while (nEndStrPos >= 0)
                 {
                     // Each segment keeps its own sLineEnd at its end. Only the first segment gets
-                    // nFirstRawDifference. The later ones get int.MinValue, which together with
-                    // the shift flag makes the first-line limit fall back to the minimum of 32.
-                    ConvertToScriptLines(ref sText, sb, nStartPos, nEndStrPos + sLineEnd.Length-1 - nStartPos + 1, asOldSubstrs, asNewSubstrs, null, sDivisionPostfix, null, nOutWidthLimit, multilinemode, bFirstLine ? nFirstRawDifference : int.MinValue, sCarrierReturn);
+                    // nFirstRawDifference. The later ones get 0, no difference.
+                    ConvertToScriptLines(ref sText, sb, nStartPos, nEndStrPos + sLineEnd.Length-1 - nStartPos + 1, asOldSubstrs, asNewSubstrs, null, sDivisionPostfix, null, nOutWidthLimit, multilinemode, bFirstLine ? nFirstRawDifference : 0, sCarrierReturn);
                     bFirstLine = false;
                     nStartPos = nEndStrPos+ sLineEnd.Length;
                     nEndStrPos = sText.IndexOf(sLineEnd, nStartPos, nCurrentStrLen-1 - nStartPos);
                 }
-                ConvertToScriptLines(ref sText, sb, nStartPos, nCurrentStrLen-1 - nStartPos + 1, asOldSubstrs, asNewSubstrs, null, sDivisionPostfix, null, nOutWidthLimit, multilinemode, bFirstLine ? nFirstRawDifference : int.MinValue, sCarrierReturn);
+                ConvertToScriptLines(ref sText, sb, nStartPos, nCurrentStrLen-1 - nStartPos + 1, asOldSubstrs, asNewSubstrs, null, sDivisionPostfix, null, nOutWidthLimit, multilinemode, bFirstLine ? nFirstRawDifference : 0, sCarrierReturn);
             }
             if (sLastPostfix != string.Empty) sb.Append(sLastPostfix); 
 
@@ -1014,6 +1013,8 @@ namespace Quest.Compare.General.Sys
             int nMinimumLength = int.MaxValue;
             foreach (string sSubstrToSearch in asSubstrsToSearch)
             {
+                // An empty text can't be split, so it is skipped.
+                if (sSubstrToSearch.Length == 0) continue;
                 // The search reaches up to Length-1 characters past the window, so an occurrence
                 // that starts inside the window and runs over its end is found.
                 nXEnd = nSubstrEndAbsolute + sSubstrToSearch.Length - 1;

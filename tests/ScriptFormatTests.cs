@@ -24,6 +24,10 @@ namespace Quest.Compare.General.Sys.Tests
             // The first line holds 8 bytes more than the 32 of the others.
             Assert.Equal(Hex(abyte, 0, 40) + "\n" + Hex(abyte, 40, 32) + "\n" + Hex(abyte, 72, 28),
                 TextWorker.ConvertToHexLines(abyte, null, null, 64, 8, 0, "\n"));
+            // The first line keeps to the width too.
+            Assert.Equal(Hex(abyte, 0, 25) + "\n" + Hex(abyte, 25, 25) + "\n" + Hex(abyte, 50, 25) + "\n" + Hex(abyte, 75, 25),
+                TextWorker.ConvertToHexLines(abyte, null, null, 50, 0, 0, "\n"));
+            Assert.Equal(string.Empty, TextWorker.ConvertToHexLines(new byte[0], null, " \\", 33, 0, 0));
         }
 
         [Fact]
@@ -42,6 +46,11 @@ namespace Quest.Compare.General.Sys.Tests
 
             string sText = "ab\ncd";
             Assert.Equal("N'ab\ncd'", TextWorker.ConvertTextToScriptLines(ref sText, null, new string[0], new string[0], "N'", "'+", "'", 40, TextWorker.MultilinesModes.None, 0));
+            // Only the first input line is shifted; later ones take the full width.
+            sText = "ab\n" + new string('c', 70);
+            Assert.Equal("N'ab\n" + new string('c', 58) + "'+\r\n" + new string('c', 12) + "'",
+                TextWorker.ConvertTextToScriptLines(ref sText, null, new string[0], new string[0], "N'", "'+", "'", 60, TextWorker.MultilinesModes.ShiftFirstLine, -2));
+            Assert.Equal("abc", TextWorker.ReplaceSubtrings("a\tb\tc", null, new[] { "\t" }, new[] { "" }));
             Assert.Equal("it''s", TextWorker.ReplaceSubtrings("it's", null, new[] { "'" }, new[] { "''" }));
             Assert.Equal("a_b_c", TextWorker.ReplaceChars("a:b*c", new[] { ':', '*' }, new[] { '_' }));
         }

@@ -26,9 +26,21 @@ namespace Quest.Compare.General.Sys.Tests
             // Whole words only: "x2" is no hit.
             Assert.Equal(nLast, TextWorker.FindNonCommentedWordFirst(ref sText, "x", 8));
             Assert.Equal(-1, TextWorker.FindNonCommentedWordFirst(ref sText, "here"));
+            string sAlternatives = "INSERT INTO t; UPDATE t";
+            Assert.Equal(new[] { 0, 15 }, new ArrayList(TextWorker.FindNonCommented(ref sAlternatives, "insert|update", 0, false, true).Keys).ToArray(typeof(int)));
 
             Assert.Throws<Exception>(() => TextWorker.FindNonCommentedFirst(ref sText, "("));
             Assert.Throws<Exception>(() => TextWorker.FindNonCommentedFirst(ref sText, "x", -1));
+        }
+
+        [Fact]
+        public void EscapedClosingBracketsStayInsideTheName()
+        {
+            string sOne = "SELECT [col]]select] FROM t";
+            Assert.Equal(-1, TextWorker.FindNonCommentedFirst(ref sOne, "select", 1));
+            string sMany = "SELECT [a], total, [b]]c] FROM [x]]]";
+            Assert.Equal(new[] { sMany.IndexOf("total"), sMany.IndexOf("FROM") },
+                new ArrayList(TextWorker.FindNonCommented(ref sMany, "total|from", 0, false, false).Keys).ToArray(typeof(int)));
         }
 
         [Fact]
