@@ -113,7 +113,7 @@ namespace Quest.Compare.General.Sys
                 {
                     // A task that did not start is not counted.
                     Interlocked.Decrement(ref this.m_TasksCount);
-                } // If tasks count is zero on exit the dialog breaks after first task evnt if other are running.
+                }
             }
             // With no delegates, or with every start failed, the count stays at zero and the event
             // is raised right away.
@@ -153,10 +153,9 @@ namespace Quest.Compare.General.Sys
 
         private void CheckComplete()
         {
-            // The interlocked functions send a memory barrier prior to execution so 
-            // s_task_count is read fresh every time this method executes and sees the 
-            // latest available data
-            if (m_TasksCount == 0)
+            // The zero count is taken and the end marked (int.MinValue) in one interlocked step,
+            // so only one caller, the last callback or StartTasks, ends the tasks.
+            if (Interlocked.CompareExchange(ref this.m_TasksCount, int.MinValue, 0) == 0)
             {
                 try
                 {
