@@ -14,6 +14,7 @@ namespace Quest.Compare.General.Sys
 		public FullNamedObject(String sFullName) : this(null, sFullName)
 		{
 			m_sFullName = sFullName;
+			Name = sFullName.Substring(sFullName.LastIndexOf('.') + 1);
 		}
 
 		public FullNamedObject() : this(null, null)

@@ -21,7 +21,8 @@ namespace Quest.Compare.General.Sys.Tests
             FullNamedObject fullnamedobject = new FullNamedObject("x", "full.x");
             Assert.Equal("x", fullnamedobject.Name);
             Assert.Equal("full.x", fullnamedobject.FullName);
-            Assert.Null(new FullNamedObject("only.full").Name);
+            Assert.Equal("twig", new FullNamedObject("root.branch.twig").Name);
+            Assert.Equal("root", new FullNamedObject("root").Name);
 
             Assert.Equal("why", new DoNotUseAttribute("why").Value);
             Assert.Equal(string.Empty, new DoNotUseAttribute().Value);
