@@ -83,8 +83,7 @@ namespace Quest.Compare.General.Sys
     /// <returns>Starting offset of the offset block</returns>
     public virtual int GetStartOffsetOfValue(ICNSOffsetBlock ioffsetblock)
     {
-      object oKey = this.KeyOfValue(ioffsetblock, 0);
-      int n = (oKey == null) ? -1 : IndexOfKey(oKey);
+      int n = IndexOfValue(ioffsetblock);
       if (n == 0)
         return 0;
       else if (n > 0)

@@ -627,7 +627,8 @@ namespace Quest.Compare.General.Sys
             // The first line holds nFirstRawDifference bytes more or fewer than the later lines.
             // It is raised to at least the bytes that nCharsMinimumEstimate hex digits hold.
             int nOutParameter3  = nOutParameter2 + nFirstRawDifference;
-            if (nOutParameter3 < nCharsMinimumEstimate/(2*Marshal.SizeOf(typeof(byte)))) nOutParameter3 = nCharsMinimumEstimate/(2*Marshal.SizeOf(typeof(byte)));
+            int nBytesMinimumEstimate = nCharsMinimumEstimate/(2*Marshal.SizeOf(typeof(byte)));
+            if (nOutParameter3 < nBytesMinimumEstimate) nOutParameter3 = nBytesMinimumEstimate;
             // This is an estimate of one postfix per line break. If it comes out negative because
             // the data is short, StringBuilder throws.
             nOutCharsCount      = nOutCharsCount + (((bytes.Length - nOutParameter3)/nOutParameter2 + 1) * sDivisionPostfix.Length);
