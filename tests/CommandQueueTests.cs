@@ -29,9 +29,9 @@ namespace Quest.Compare.General.Sys.Tests
         {
             ManualResetEvent eventEmpty = new ManualResetEvent(false);
             cmdqueue.QueueEmpty += delegate { eventEmpty.Set(); };
-            cmdqueue.Open();
             foreach (ILogicalCommand ilogicalcmd in ailogicalcmd)
                 cmdqueue.Enqueue(ilogicalcmd);
+            cmdqueue.Open();
             Assert.True(eventEmpty.WaitOne(10000));
         }
 
