@@ -3,7 +3,7 @@ namespace Quest.Compare.General.SysInterfaces
     /// <summary>
     /// Progress of a command: a current index and step, each inside its own interval.
     /// </summary>
-    public interface ICommandProgress : ISynchronizedObj
+    public interface ICommandProgress
     {
         Interval GetIndexInterval();
 

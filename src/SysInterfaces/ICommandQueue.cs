@@ -3,11 +3,10 @@ using System;
 namespace Quest.Compare.General.SysInterfaces
 {
     /// <summary>
-    /// Queue that runs logical commands; a running command gets it to queue further commands.
+    /// Queue that runs logical commands; a running command gets it as its argument.
     /// Disposing it drops the waiting commands and ends its worker.
     /// </summary>
     public interface ICommandQueue : IDisposable
     {
-        void Enqueue(object obj);
     }
 }

@@ -5,8 +5,5 @@ namespace Quest.Compare.General.SysInterfaces
     /// </summary>
     public interface IIDObj
     {
-        int GetID();
-
-        int SetID(int value);
     }
 }

@@ -3,10 +3,7 @@ namespace Quest.Compare.General.SysInterfaces
     /// <summary>
     /// Auto-ID collection whose items are found by name.
     /// </summary>
-    public interface INamedAutoCollection : ISortedListAuto
+    public interface INamedAutoCollection
     {
-        IIDObj GetByName(string sFullName);
-
-        bool ContainsName(string sFullName);
     }
 }

@@ -5,6 +5,6 @@ namespace Quest.Compare.General.SysInterfaces
     /// </summary>
     public interface INamedObject
     {
-        string Name { get; set; }
+        string Name { get; }
     }
 }

@@ -1,11 +1,9 @@
-using System.Collections;
-
 namespace Quest.Compare.General.SysInterfaces
 {
     /// <summary>
     /// Advanced queue.
     /// </summary>
-    public interface IQueueAdv : ICollection
+    public interface IQueueAdv
     {
     }
 }

@@ -5,6 +5,5 @@ namespace Quest.Compare.General.SysInterfaces
     /// </summary>
     public interface ISortedListAuto : ISortedListAdv
     {
-        int Add(object value);
     }
 }

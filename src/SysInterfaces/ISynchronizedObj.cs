@@ -1,12 +1,10 @@
 namespace Quest.Compare.General.SysInterfaces
 {
     /// <summary>
-    /// Object that can be locked through SyncRoot when IsSynchronized is true.
+    /// Object that tells whether it is synchronized.
     /// </summary>
     public interface ISynchronizedObj
     {
         bool IsSynchronized { get; }
-
-        object SyncRoot { get; }
     }
 }

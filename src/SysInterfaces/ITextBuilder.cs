@@ -5,8 +5,5 @@ namespace Quest.Compare.General.SysInterfaces
     /// </summary>
     public interface ITextBuilder
     {
-        void Append(string sBlock);
-
-        string Delimiter_Blank { get; set; }
     }
 }

@@ -5,6 +5,5 @@ namespace Quest.Compare.General.SysInterfaces
     /// </summary>
     public interface IValued<T>
     {
-        T Value { get; }
     }
 }
