@@ -18,10 +18,6 @@ namespace Quest.Compare.General.Sys
 		private CommandStartEventHandler m_cmdstarteventhndler;
 		private CommandStopEventHandler m_cmdstopeventhndler;
 
-		public LogicalCommand() : this( new object[0] )
-		{
-		}
-
 		public LogicalCommand( params object[] aoCmdData ) : base( true )
 		{
 			m_aoCmdData = aoCmdData;
