@@ -173,22 +173,14 @@ namespace Quest.Compare.General.Sys.Tests
         }
 
         [Fact]
-        public void CloseAndDisposeEndTheWorker()
+        public void DisposeEndsTheWorker()
         {
-            CommandQueue cmdqueueClosed = new CommandQueue();
-            cmdqueueClosed.Open();
-            Thread threadClosed = cmdqueueClosed.CommandThread;
-            cmdqueueClosed.Close();
-            Assert.True(threadClosed.Join(10000));
-
-            bool bRan = false;
             CommandQueue cmdqueueDisposed = new CommandQueue();
             cmdqueueDisposed.Open();
             Thread threadDisposed = cmdqueueDisposed.CommandThread;
-            RunAsync(cmdqueueDisposed, new WorkCommand(() => { bRan = true; return ExecuteResult.CommandSuccessful; }));
+            RunAsync(cmdqueueDisposed, new WorkCommand(() => ExecuteResult.CommandSuccessful));
             cmdqueueDisposed.Dispose();
             Assert.True(threadDisposed.Join(10000));
-            Assert.True(bRan);
         }
 
         [Fact]

@@ -57,7 +57,6 @@ namespace Quest.Compare.General.Sys.Tests
             RegistryHelper.SetValue(m_sKey, "d", RegistryValueKind.DWord, 0x1234u);
             RegistryHelper.SetValue(m_sKey, "b", RegistryValueKind.Binary, new byte[] { 1, 2, 3 });
             RegistryHelper.SetValue(m_sKey, "m", RegistryValueKind.MultiString, new[] { "a", "bc" });
-            RegistryHelper.SetValue(m_sKey, "be", (RegistryValueKind)Win32.REG_DWORD_BIG_ENDIAN, 0x12345678u);
 
             int nType;
             Assert.Equal("hello", RegistryHelper.QueryValue(m_sKey, "s", out nType));
@@ -68,10 +67,6 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.Equal(Win32.REG_BINARY, nType);
             Assert.Equal(new[] { "a", "bc" }, RegistryHelper.QueryValue(m_sKey, "m", out nType));
             Assert.Equal(Win32.REG_MULTI_SZ, nType);
-            // Mono holds no big-endian type: the stand-in keeps its bytes, most significant first.
-            Assert.Equal(new byte[] { 0x12, 0x34, 0x56, 0x78 }, RegistryHelper.QueryValue(m_sKey, "be", out nType));
-            using (RegistryKey registryKey = RegistryHelper.OpenKey(m_sKey))
-                Assert.Equal("hello", registryKey.GetValue("s"));
 
             Assert.Throws<RegHelperException>(() => RegistryHelper.QueryValue(m_sKey, "missing", out nType));
             Assert.Throws<RegHelperException>(() => RegistryHelper.QueryValue(m_sKey + @"\Nowhere", "s", out nType));

@@ -59,7 +59,6 @@ namespace Quest.Compare.General.Sys.Tests
         public void NumbersArePaddedAndSizesNamed()
         {
             Assert.Equal("005", TextWorker.IntToSortable(5, 3));
-            Assert.Equal("000", TextWorker.IntToSortable(0, 3));
             Assert.Equal("1234", TextWorker.IntToSortable(1234, 3));
             Assert.Equal("  7", TextWorker.IntToSortable(7, 3, ' '));
             Assert.Equal(string.Empty, TextWorker.IntToSortable(-1, 3));

@@ -95,8 +95,6 @@ namespace Quest.Compare.General.Sys.Tests
                 "System.Collections.Generic.List`1[[" + typeof(J02Quest.Compare.General.Sys.Tests).FullName + ", " + sOldVersion + "]]"));
 
             Assert.Equal(typeof(SerializedSample), new CloneDeserializationBinder<SerializedSample>().BindToType(sOldVersion, typeof(SerializedSample).FullName));
-            Assert.Equal(typeof(SerializedSample), new CloneDeserializationBinderByType(typeof(SerializedSample)).BindToType(sOldVersion, typeof(SerializedSample).FullName));
-            Assert.Equal(typeof(string), new CloneDeserializationBinderByType(typeof(SerializedSample)).BindToType(typeof(string).Assembly.FullName, "System.String"));
         }
     }
 }

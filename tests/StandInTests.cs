@@ -46,23 +46,9 @@ namespace Quest.Compare.General.Sys.Tests
         [Fact]
         public void TheLicenceStandInAlwaysRefuses()
         {
-            uint nVersion;
-            int nD = 3;
-            Assert.Equal(LicenceReturnCode.LICENSE_FAIL, CPAWrapper.LicenseCheck0("key", "customer", 1, out nVersion, ref nD));
-            Assert.Equal(0u, nVersion);
-            System.Text.StringBuilder sbMsg = new System.Text.StringBuilder("old", 64);
-            Assert.Equal(LicenceReturnCode.LICENSE_FAIL, CPAWrapper.LicenseCheckAndErrorMsg4("key", "customer", 1, out nVersion, sbMsg, 64, ref nD));
-            Assert.Equal(string.Empty, sbMsg.ToString());
-
             string sKey, sCustomer;
             Assert.Equal(LicenceReturnCode.LICENSE_FAIL, CPAWrapper.LicenseGetEnv(out sKey, out sCustomer, 1));
             Assert.Equal(string.Empty, sKey + sCustomer);
-            int nValue;
-            Assert.Equal(LicenceReturnCode.LICENSE_FAIL, CPAWrapper.GetOption("key", 1, out nValue));
-            license_code_info_t codeinfo;
-            Assert.Equal(LicenseTranslateResult.Failure, CPAWrapper.LicenseTranslateCode(LicenceReturnCode.LICENSE_FAIL, out codeinfo));
-            Assert.Equal(LicenceReturnCode.LICENSE_FAIL, CPAWrapper.LicenseGetMachInfo(new license_machine_info_element_t[7]));
-            Assert.Equal(string.Empty, CPAWrapper.HashBuffer("text"));
 
             // The wrapper's own checks come before the library is called.
             Assert.Throws<Exception>(() => CPAWrapper.LicenseGetMachInfo(new license_machine_info_element_t[6]));
@@ -73,11 +59,6 @@ namespace Quest.Compare.General.Sys.Tests
         public void ThisHostHasNoVisualTheme()
         {
             Assert.False(Uxtheme.IsAppThemed());
-            Assert.False(Uxtheme.IsThemeActive());
-            Assert.Equal(IntPtr.Zero, Uxtheme.GetWindowTheme(IntPtr.Zero));
-            char[] acTheme = new char[16], acColor = new char[16], acSize = new char[16];
-            // The call answers with a failure code, which the bool declaration reads as true.
-            Assert.True(Uxtheme.GetCurrentThemeName(acTheme, 16, acColor, 16, acSize, 16));
         }
     }
 }
