@@ -3,7 +3,8 @@ using System;
 namespace Quest.Compare.General.Sys
 {
     /// <summary>
-    /// Non-generic twin of CloneDeserializationBinder: the type to clone is given at construction.
+    /// Binder of a clone whose type is given at construction; CloneDeserializationBinder takes it
+    /// as its type parameter.
     /// </summary>
     public class CloneDeserializationBinderByType : System.Runtime.Serialization.SerializationBinder
     {
@@ -16,9 +17,14 @@ namespace Quest.Compare.General.Sys
 
         public override Type BindToType(String assemblyName, String sTypeName)
         {
-            return (sTypeName == m_typeToDeserialize.FullName) ?
-                        m_typeToDeserialize :
-                        Type.GetType(string.Format("{0}, {1}", sTypeName, assemblyName));
+            // If the type name matches the full name of m_typeToDeserialize 
+            // that type is used directly, otherwise the type is built 
+            // from the type name and the assembly name passed in
+
+            Type typeReturned = (sTypeName == m_typeToDeserialize.FullName) ?
+                                    m_typeToDeserialize :
+                                    Type.GetType(string.Format("{0}, {1}", sTypeName, assemblyName));
+            return typeReturned;
         }
     }
 }

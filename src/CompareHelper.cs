@@ -105,18 +105,10 @@ namespace Quest.Compare.General.Sys
     /// when deserialized
     /// </summary>
     /// <typeparam name="TTypeToDeserialize"></typeparam>
-    public class CloneDeserializationBinder<TTypeToDeserialize> : System.Runtime.Serialization.SerializationBinder
+    public class CloneDeserializationBinder<TTypeToDeserialize> : CloneDeserializationBinderByType
     {
-        public override Type BindToType(String assemblyName, String sTypeName)
+        public CloneDeserializationBinder() : base(typeof(TTypeToDeserialize))
         {
-            // If the type name matches the full name of TTypeToDeserialize 
-            // that type is used directly, otherwise the type is built 
-            // from the type name and the assembly name passed in
-
-            Type typeReturned = (sTypeName == typeof(TTypeToDeserialize).FullName) ?
-                                    typeof(TTypeToDeserialize) :
-                                    Type.GetType(string.Format("{0}, {1}", sTypeName, assemblyName));
-            return typeReturned;
         }
     }
 }
