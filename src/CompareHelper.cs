@@ -84,9 +84,11 @@ namespace Quest.Compare.General.Sys
                 proinfoTo = typeTo.GetProperty
                                         (proinfoFrom.Name,
                                         bindingFlagsPropertiesToCopy);
-                // Make sure the To Property is read/write
+                // Make sure the To Property is read/write; indexers have no single value and are
+                // not copied
                 if (proinfoFrom.CanRead &&
-                    proinfoTo.CanWrite)
+                    proinfoTo.CanWrite &&
+                    proinfoFrom.GetIndexParameters().Length == 0)
                 {
                     oValue = proinfoFrom.GetValue(oCopyFrom, null);
                     // Note: if there were index parameters then 

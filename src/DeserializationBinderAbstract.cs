@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Reflection;
@@ -71,8 +72,16 @@ namespace Quest.Compare.General.Sys
             }
             else
             {
-                // load from previous version
-                assembly = Assembly.Load(concreteAssemblyName);
+                // load from previous version; an assembly that cannot be loaded leaves null, so the
+                // type is looked up by its full name below
+                try
+                {
+                    assembly = Assembly.Load(concreteAssemblyName);
+                }
+                catch (IOException)
+                {
+                    assembly = null;
+                }
             }
 
             Type deserializationType;
@@ -93,11 +102,15 @@ namespace Quest.Compare.General.Sys
             if (deserializationType == null)
             {
                 // Fallback lookup of the same type name in this assembly when it is among the
-                // known ones.
+                // known ones, otherwise by the assembly's name.
                 string assemblyName_Pl = "Quest.Compare.Schema.Common.Pl";
                 if (m_dictAssemblies.ContainsKey(assemblyName_Pl))
                 {
                     assembly = m_dictAssemblies[assemblyName_Pl];
+                }
+                else
+                {
+                    assembly = null;
                 }
                 
                 if (assembly != null)

@@ -271,6 +271,8 @@ namespace Quest.Compare.General.Sys
 						File.Create(sFileName).Close();
 					}
 
+					// The temporary file is closed, so the finally block can delete it.
+					wOS.Close();
 					return;
 				}
 
@@ -278,6 +280,7 @@ namespace Quest.Compare.General.Sys
 				if (fIS.Length <= nMaxSizeB)
 				{
 					fIS.Close();
+					wOS.Close();
 					return;
 				}
 

@@ -41,11 +41,13 @@ namespace Quest.Compare.General.Sys
             int d = abyteFirst.Length / nItemSize;
             int e = abyteSecond.Length / nItemSize;
 
-            // If either input has no whole item, it returns 0 with null outputs, not the length of
+            // If either input has no whole item, nothing matches and the distance is the length of
             // the other input.
             if (d <= 0 || e <= 0)
             {
-                return 0;
+                anLCSFirst = new int[0];
+                anLCSSecond = new int[0];
+                return d + e;
             }
 
             // 初始化m0,j0,i0列
@@ -182,7 +184,9 @@ namespace Quest.Compare.General.Sys
 
             if (d <= 0 || e <= 0)
             {
-                return 0;
+                anLCSFirst = new int[0];
+                anLCSSecond = new int[0];
+                return d + e;
             }
 
             // 初始化m0,j0,i0列
@@ -311,7 +315,9 @@ namespace Quest.Compare.General.Sys
 
             if (d <= 0 || e <= 0)
             {
-                return 0;
+                anLCSFirst = new long[0];
+                anLCSSecond = new long[0];
+                return d + e;
             }
 
             // 初始化m0,j0,i0列

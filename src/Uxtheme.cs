@@ -13,10 +13,10 @@ namespace Quest.Compare.General.Sys
 
         /// <summary>
         /// The caller supplies the three buffers; each size argument is that buffer's length in
-        /// characters.
+        /// characters. The result is an HRESULT: zero means success.
         /// </summary>
         [DllImport("uxtheme.dll" ,EntryPoint = "GetCurrentThemeName", CharSet = CharSet.Auto)]
-        public static extern bool GetCurrentThemeName(
+        public static extern int GetCurrentThemeName(
             char[] themeName, 
             int nameSize, 
             char[] colorName, 

@@ -11,6 +11,8 @@ namespace Quest.Compare.General.Sys.Tests
         {
             public int Number { get; set; }
             public string Text { get; set; }
+            // An indexer is skipped by TryCopyProperties.
+            public int this[int nIndex] { get { return nIndex; } set { } }
         }
 
         private class DerivedSettings : Settings

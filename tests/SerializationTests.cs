@@ -94,6 +94,9 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.Equal(typeof(List<J02Quest.Compare.General.Sys.Tests>), binder.BindToType(typeof(List<>).Assembly.FullName,
                 "System.Collections.Generic.List`1[[" + typeof(J02Quest.Compare.General.Sys.Tests).FullName + ", " + sOldVersion + "]]"));
 
+            // An assembly that is neither known nor loadable gives no type; it does not throw.
+            Assert.Null(binder.BindToType("Missing.Assembly, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null", "Missing.Type"));
+
             Assert.Equal(typeof(SerializedSample), new CloneDeserializationBinder<SerializedSample>().BindToType(sOldVersion, typeof(SerializedSample).FullName));
         }
     }

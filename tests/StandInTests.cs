@@ -59,6 +59,9 @@ namespace Quest.Compare.General.Sys.Tests
         public void ThisHostHasNoVisualTheme()
         {
             Assert.False(Uxtheme.IsAppThemed());
+            // A failure is a non-zero HRESULT, not a bool that reads as true.
+            char[] achar = new char[260];
+            Assert.NotEqual(0, Uxtheme.GetCurrentThemeName(achar, achar.Length, achar, achar.Length, achar, achar.Length));
         }
     }
 }

@@ -27,9 +27,16 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.Equal(new[] { 0L, 2L }, alFirst);
             Assert.Equal(new[] { 0L, 1L }, alSecond);
 
-            byte[] abyteEmpty = new byte[0];
-            Assert.Equal(0, StrCompareByWagner.Compare(ref abyteEmpty, ref abyteSecond, 1, out anFirst, out anSecond));
-            Assert.Null(anFirst);
+            // An input shorter than one item matches nothing; the distance is the other's item count.
+            byte[] abyteShort = { 1 };
+            Assert.Equal(2, StrCompareByWagner.Compare(ref abyteShort, ref abyteSecond, 2, out anFirst, out anSecond));
+            Assert.Empty(anFirst);
+            Assert.Empty(anSecond);
+            string sEmpty = string.Empty;
+            Assert.Equal(3, StrCompareByWagner.Compare(ref sFirst, ref sEmpty, 1, out anFirst, out anSecond));
+            Assert.Empty(anFirst);
+            Assert.Equal(2L, StrCompareByWagner.Compare(new MemoryStream(), new MemoryStream(new byte[] { 1, 3 }), 1, out alFirst, out alSecond));
+            Assert.Empty(alSecond);
         }
 
         [Fact]
