@@ -42,8 +42,14 @@ namespace Quest.Compare.General.Sys
             Stream stream = new FileStream
                                 (strFullFilename, FileMode.Create,
                                 FileAccess.Write, FileShare.None);
-            binaryformatter.Serialize(stream, ienumerable);
-            stream.Close();
+            try
+            {
+                binaryformatter.Serialize(stream, ienumerable);
+            }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         public static void SerializeObjects
@@ -77,9 +83,16 @@ namespace Quest.Compare.General.Sys
             Stream stream = new FileStream
                                 (strFullFilename, FileMode.Open,
                                 FileAccess.Read, FileShare.Read);
-            IEnumerable ienumerable = binaryformatter.Deserialize(stream)
-                as IEnumerable;
-            stream.Close();
+            IEnumerable ienumerable;
+            try
+            {
+                ienumerable = binaryformatter.Deserialize(stream)
+                    as IEnumerable;
+            }
+            finally
+            {
+                stream.Close();
+            }
             return ienumerable;
         }
 

@@ -24,7 +24,8 @@ namespace Quest.Compare.General.Sys
 
     /// <summary>
     /// Lookup from each byte value 0..255 to its two-digit uppercase hex text, e.g. 10 maps to "0A"
-    /// and 255 to "FF". It is built on first read; the lazy setup has no lock.
+    /// and 255 to "FF". It is built on first read, and set only once it is full, so another
+    /// thread never sees it half filled.
     /// </summary>
     static private Hashtable m_htHexFigureChars = null;
     static public Hashtable HexFigureChars
@@ -33,11 +34,12 @@ namespace Quest.Compare.General.Sys
       { 
         if(m_htHexFigureChars == null)
         {
-          m_htHexFigureChars = new Hashtable();
+          Hashtable htHexFigureChars = new Hashtable();
           for(int i=0, n=byte.MaxValue; i<=n; i++ )
           {
-            m_htHexFigureChars.Add(i,i.ToString("X2"));
+            htHexFigureChars.Add(i,i.ToString("X2"));
           }
+          m_htHexFigureChars = htHexFigureChars;
         }
         return m_htHexFigureChars; 
       } 

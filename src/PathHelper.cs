@@ -78,7 +78,8 @@ namespace Quest.Compare.General.Sys
                 {
                     try
                     {
-                        File.Delete( Path.Combine( path, files[i] ) );
+                        // GetFiles gives each name with the folder already in front.
+                        File.Delete( files[i] );
                     }
                     catch
                     {

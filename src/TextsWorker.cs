@@ -624,14 +624,16 @@ namespace Quest.Compare.General.Sys
             // postfix and nRoundBase 3 gives 50, which becomes 48.
             int nOutParameter2  = (nOutParameter1/(2*Marshal.SizeOf(typeof(byte))));
             nOutParameter2 = (nOutParameter2 >> nRoundBase) << nRoundBase;
+            // A width too narrow for one rounded block still gets one block a line.
+            if (nOutParameter2 == 0) nOutParameter2 = 1 << nRoundBase;
             // The first line holds nFirstRawDifference bytes more or fewer than the later lines.
             // It is raised to at least the bytes that nCharsMinimumEstimate hex digits hold.
             int nOutParameter3  = nOutParameter2 + nFirstRawDifference;
             int nBytesMinimumEstimate = nCharsMinimumEstimate/(2*Marshal.SizeOf(typeof(byte)));
             if (nOutParameter3 < nBytesMinimumEstimate) nOutParameter3 = nBytesMinimumEstimate;
-            // This is an estimate of one postfix per line break. If it comes out negative because
-            // the data is short, StringBuilder throws.
-            nOutCharsCount      = nOutCharsCount + (((bytes.Length - nOutParameter3)/nOutParameter2 + 1) * sDivisionPostfix.Length);
+            // This is an estimate of one postfix per line break, never fewer than none when the
+            // data is short.
+            nOutCharsCount      = nOutCharsCount + (Math.Max(0, (bytes.Length - nOutParameter3)/nOutParameter2 + 1) * sDivisionPostfix.Length);
             StringBuilder sb = new StringBuilder(sFirstPrefix, nOutCharsCount);
             // BytesToHexString is given an inclusive last index, so the first chunk covers bytes 0
             // to nOutParameter3-1.

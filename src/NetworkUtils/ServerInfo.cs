@@ -127,9 +127,10 @@ namespace Quest.Compare.General.Sys.NetworkUtils
                 int totalentries;
                 // Level 101 fills SERVER_INFO_101 records. An empty domain passes a null pointer,
                 // while a null domain does not match string.Empty and goes to StringToBSTR.
+                IntPtr pDomain = domain == string.Empty ? IntPtr.Zero : Marshal.StringToBSTR(domain);
                 int ret = NetServerEnum(IntPtr.Zero, 101, out buf, MAX_PREFERRED_LENGTH, out entriesread,
-                    out totalentries, (int) type, domain == string.Empty ? IntPtr.Zero :
-                    Marshal.StringToBSTR(domain), 0);
+                    out totalentries, (int) type, pDomain, 0);
+                Marshal.FreeBSTR(pDomain);
 
                 // Any other return code gives null rather than an empty array, so callers can tell
                 // failure from "none found".
@@ -224,8 +225,9 @@ namespace Quest.Compare.General.Sys.NetworkUtils
                 IntPtr buf = IntPtr.Zero;
                 // An empty name passes a null pointer, which asks for the local computer's
                 // information.
-                int ret = NetServerGetInfo(server == string.Empty ? IntPtr.Zero :
-                    Marshal.StringToBSTR(server), 101, out buf);
+                IntPtr pServer = server == string.Empty ? IntPtr.Zero : Marshal.StringToBSTR(server);
+                int ret = NetServerGetInfo(pServer, 101, out buf);
+                Marshal.FreeBSTR(pServer);
 
                 if (ret == 0 && buf != IntPtr.Zero)
                 {
