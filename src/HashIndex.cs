@@ -170,6 +170,8 @@ namespace Quest.Compare.General.Sys
 			else // not leef, subtree node
 			{
 				HybridDictionary hdReturn = (HybridDictionary)hd[oKey];
+				if(hdReturn == null)
+					throw new System.ApplicationException("Index does not contains value for this keys.");
 				RemoveValue(hdReturn, arKey, ++nStartIdx, nLastIndex);
 			}
 		}

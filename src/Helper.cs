@@ -88,6 +88,10 @@ namespace Quest.Compare.General.Sys
             Delegate[] adgl = m_poolthreadprocDglt.GetInvocationList();
             // Every task is counted before any starts, so none can end before all are counted.
             Interlocked.Add(ref this.m_TasksCount, adgl.Length);
+            // Room for every slot is made first, so adding a slot never moves the ones that a
+            // finished task's callback writes.
+            this.m_alResults.Capacity = this.m_alResults.Count + adgl.Length;
+            this.m_alErrors.Capacity = this.m_alErrors.Count + adgl.Length;
             for (int nCount = 0; nCount < adgl.Length; nCount++)
             {
                 // Task i gets parameter i; past the end of the array it gets parameter 0, but only

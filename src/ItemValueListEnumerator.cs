@@ -17,8 +17,8 @@ namespace Quest.Compare.General.Sys
         public ItemValueListEnumerator(ICollection icol)
         {
             _icol = icol;
-            // The enumerator is taken once in the constructor, so the instance can be enumerated
-            // only once unless Reset is called.
+            // The enumerator taken here serves this instance; each GetEnumerator gives a fresh
+            // instance, so the values can be enumerated again.
             _ienumerator = _icol.GetEnumerator();
             _collectionTypes = CollectionHelper.DefineCollectionType<T>(icol);
         }
@@ -85,9 +85,10 @@ namespace Quest.Compare.General.Sys
         #region IEnumerable<T> Members
 
         /// <summary>
-        /// Returns this same instance, so two foreach loops over it share one position.
+        /// Returns a new instance over the same collection, so each foreach has its own position
+        /// and disposes only its own enumerator.
         /// </summary>
-        IEnumerator<T> IEnumerable<T>.GetEnumerator() { return this; }
+        IEnumerator<T> IEnumerable<T>.GetEnumerator() { return new ItemValueListEnumerator<T>(_icol); }
 
         #endregion
 

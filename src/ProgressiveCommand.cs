@@ -157,8 +157,7 @@ namespace Quest.Compare.General.Sys
 
                 ISafeState isstateOld = this.m_ilogicalstate as ISafeState;
                 ISafeState isstateNew = ilogicalstate as ISafeState;
-                // Set twice, and the second value is the one kept. If the new state is not an
-                // ISafeState, m_ilogicalstate ends up null.
+                // Set twice, and the second value, the given state itself, is the one kept.
                 this.m_ilogicalstate = pistateNew;
                 if (null != isstateOld && null != isstateNew)
                 {
@@ -167,7 +166,7 @@ namespace Quest.Compare.General.Sys
                     bool bCanceled = isstateOld.GetCanceled();
                     isstateNew.SetCanceled(bCanceled);
                 }
-                this.m_ilogicalstate = isstateNew;
+                this.m_ilogicalstate = ilogicalstate;
                 this.OnStateChanged();
                 return this.m_ilogicalstate;
             }

@@ -86,7 +86,7 @@ namespace Quest.Compare.General.Sys
 					issafestate_new.SetCanceled( bCanceled );
 				}
 				
-				m_ilogicalstate = issafestate_new;
+				m_ilogicalstate = ilogicalstate;
 
 				OnStateChanged();
 

@@ -19,10 +19,11 @@ namespace Quest.Compare.General.Sys
     {
       lock (SyncRoot)
       {
-        // When no entry holds titem, nIndex is -1 and RemoveItem is called with it.
+        // When no entry holds titem, nIndex is -1 and nothing is removed.
         int nIndex = Items.FindIndex(keyValuePairPar =>
           EqualityComparer<TItem>.Default.Equals(keyValuePairPar.Key, titem));
-        RemoveItem(nIndex);
+        if (nIndex >= 0)
+          RemoveItem(nIndex);
       }
     }
 

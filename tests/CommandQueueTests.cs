@@ -80,6 +80,17 @@ namespace Quest.Compare.General.Sys.Tests
         }
 
         [Fact]
+        public void SetStateKeepsAStateThatIsNotSafe()
+        {
+            ILogicalState ilogicalstate = LogicalState.GetIntstanse();
+            WorkCommand cmd = new WorkCommand(() => ExecuteResult.CommandSuccessful);
+            Assert.Same(ilogicalstate, cmd.SetState(ilogicalstate));
+            Assert.Same(ilogicalstate, cmd.GetState());
+            SafeCommand safecmd = new SafeCommand();
+            Assert.Same(ilogicalstate, safecmd.SetState(ilogicalstate));
+        }
+
+        [Fact]
         public void SyncModeRunsAtOnceOnTheCallersThread()
         {
             int nThread = 0;

@@ -21,6 +21,9 @@ namespace Quest.Compare.General.Sys.Tests
             dict.Remove(1);
             Assert.False(dict.Contains("one"));
             Assert.Single(dict);
+            // An item that no entry holds removes nothing.
+            dict.Remove(9);
+            Assert.Single(dict);
         }
     }
 }

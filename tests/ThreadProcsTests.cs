@@ -42,6 +42,24 @@ namespace Quest.Compare.General.Sys.Tests
         }
 
         [Fact]
+        public void ResultsOfTasksThatEndWhileSlotsAreAddedAreKept()
+        {
+            PoolThreadProcedure poolthreadproc = null;
+            for (int nI = 0; nI < 40; nI++)
+                poolthreadproc += o => "done";
+            for (int nRun = 0; nRun < 200; nRun++)
+            {
+                object[] aoResults = null;
+                ManualResetEvent eventStopped = new ManualResetEvent(false);
+                RunThreadProcsHelper runthreadprocshelper = new RunThreadProcsHelper(null, poolthreadproc, new object[0]);
+                runthreadprocshelper.AllProcsStoped += (s, e) => { aoResults = e.Results; eventStopped.Set(); };
+                runthreadprocshelper.StartTasks();
+                Assert.True(eventStopped.WaitOne(10000));
+                Assert.DoesNotContain(null, aoResults);
+            }
+        }
+
+        [Fact]
         public void WithAControlTheEventComesOnItsUIThread()
         {
             int nUIThread = Thread.CurrentThread.ManagedThreadId;

@@ -26,6 +26,11 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.Equal(new[] { "g" }, Values<string>(new Dictionary<Guid, string> { { guid, "g" } }));
             Assert.Equal(new[] { "value" }, Values<string>(hashtable));
             Assert.Equal(new[] { "p", "q" }, Values<string>(new List<string> { "p", "q" }));
+
+            // Each enumeration starts again from the first value.
+            ItemValueListEnumerator<int> itemvaluelistenumerator = new ItemValueListEnumerator<int>(new List<int> { 3, 4 });
+            Assert.Equal(new[] { 3, 4 }, itemvaluelistenumerator);
+            Assert.Equal(new[] { 3, 4 }, itemvaluelistenumerator);
         }
     }
 }
