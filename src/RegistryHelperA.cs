@@ -27,14 +27,20 @@ namespace Quest.Compare.General.Sys
       // is tried.
       if(reg.ValueCount == 0)
       {
+        reg.Close();
         throw new ApplicationException("Wrong value name '" + ValueName + "'");
       }
       
-      // The value is returned as its string form; a missing value name makes ToString throw.
-      object val = reg.GetValue(ValueName).ToString();
+      // The value is returned as its string form, binary and multi-string values as their data;
+      // a missing value name is a wrong value name too.
+      object val = reg.GetValue(ValueName);
       reg.Close();
+      if(val == null)
+      {
+        throw new ApplicationException("Wrong value name '" + ValueName + "'");
+      }
 
-      return val;
+      return (val is byte[] || val is string[]) ? val : val.ToString();
     }
     
     /// <summary> 
@@ -75,7 +81,7 @@ namespace Quest.Compare.General.Sys
       {
         if(CreateKey)
         {
-          regBase.CreateSubKey(subKey(Key));
+          regBase.CreateSubKey(subKey(Key)).Close();
           regBase.Close();
           // After the sub key is created it is opened again with write access, because the write
           // needs a key opened as writable.
@@ -84,6 +90,10 @@ namespace Quest.Compare.General.Sys
       }
     
       // When the key is missing and CreateKey is false, reg is still null at this point.
+      if(reg == null)
+      {
+        throw new ApplicationException("Wrong registry key '" + Key + "'");
+      }
       reg.SetValue(ValueName, Value);
       reg.Close();
     }
@@ -104,7 +114,7 @@ namespace Quest.Compare.General.Sys
     {
       RegistryKey reg = null;
       reg = ConvertStringToRegistryKey(baseKey(Key));
-      reg.CreateSubKey(subKey(Key));
+      reg.CreateSubKey(subKey(Key)).Close();
     }
 
     /// <summary>

@@ -120,7 +120,7 @@ namespace Quest.Compare.General.Sys
         private static void Parse(string inputText)
         {
             // replace line continuation marks with nothing
-            Regex regex = new Regex(@"\\\s[\r\n]+", RegexOptions.Multiline);
+            Regex regex = new Regex(@"\\\s*[\r\n]+", RegexOptions.Multiline);
             // Joining continued lines before the split keeps a long hex value wrapped over several
             // lines on one line.
             string text = regex.Replace(inputText, "");
@@ -132,7 +132,8 @@ namespace Quest.Compare.General.Sys
             CheckVersionString(lines[0]);
 
             Regex regexKey = new Regex(@"(?<=^\[).*(?=\])");
-            Regex regexStringValue = new Regex("(?<=^\\\").*(?=\\\"=)");
+            // The name ends at the first quote and '=' that no backslash escapes.
+            Regex regexStringValue = new Regex("(?<=^\\\")(\\\\.|[^\\\"\\\\])*(?=\\\"=)");
             Regex regexDefaultValueIdentifier = new Regex("(?<=^@=)");
             // Data is the rest of the line after the value name and its '='.
             Regex regexValueData = new Regex("(?<=\\\".*\\\"=).*|(?<=@=).*");

@@ -240,7 +240,11 @@ namespace Quest.Compare.General.Sys
 					// with everything below them.
 					using( RegistryKey subKey = registryKey.OpenSubKey( subKeyNames[i] ) )
 					{
-						SearchRegistryKey( subKey );
+						// A subkey deleted since its name was read is skipped.
+						if( subKey != null )
+						{
+							SearchRegistryKey( subKey );
+						}
 					}
 				}
 				catch( System.Security.SecurityException e )
@@ -270,7 +274,8 @@ namespace Quest.Compare.General.Sys
 				OnMatch( registryKey.Name, valueName );
 			}
 
-			if( includeData )
+			// The flag is checked again, since a Matched handler above may have stopped the search.
+			if( includeData && enableRaisingEvents )
 			{
 				// Only string and multi-string data are tested. Numeric and binary values never
 				// match on data.

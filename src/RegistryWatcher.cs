@@ -198,6 +198,12 @@ namespace Quest.Compare.General.Sys
 					// -----------------------------------------------------------------------------------------------------------
 				}
 			}
+			catch( Exception e )
+			{
+				// A key that can't be opened or watched ends the watch; the error is traced, since
+				// nothing on this thread could catch it.
+				RegistryWrapper.Trace( e.ToString() );
+			}
 			finally
 			{
 				// Releases the key and event whether the loop ended normally or threw.

@@ -76,11 +76,19 @@ namespace Quest.Compare.General.Sys
 					Win32.KEY_SET_VALUE);
 
 				// Import values
-				foreach (XmlElement xmlValue in xnl)
+				try
 				{
-					ImportValue(hKey, keyName, xmlValue);
+					foreach (XmlElement xmlValue in xnl)
+					{
+						ImportValue(hKey, keyName, xmlValue);
+					}
+				}
+				finally
+				{
+					Win32.CloseKey(hKey);
 				}
 			}		
+			keyKey.Close();
 		}
 
 		//---------------------------------------------------------

@@ -318,7 +318,15 @@ namespace Quest.Compare.General.Sys
             IntPtr hKey = new IntPtr((int)OpenKey(GetBaseKey(RegistryHelper.GetBaseKeyName(registryKey.Name)),
                                                   RegistryHelper.GetSubKeyName(registryKey.Name),
                                                   KEY_SET_VALUE));
-            RegSaveKey(hKey, fileName, 0);
+            int nResult = RegSaveKey(hKey, fileName, 0);
+            RegCloseKey((uint)hKey.ToInt32());
+            if (nResult != 0)
+            {
+                Win32Exception win32Exception = new Win32Exception(nResult);
+                string sMessage = "RegSaveKey failed with return code " + nResult + " - " + win32Exception.Message;
+                RegistryWrapper.Trace(sMessage);
+                throw new RegHelperException(sMessage);
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -37,6 +38,10 @@ namespace Quest.Compare.General.Sys.Tests
             Assert.Equal("none", RegistryHelperA.GetValue(m_sKey, "Missing", "none"));
             Assert.Equal(new[] { "sub" }, RegistryHelperA.GetSubKeyNames(m_sKey).Select(s => s.ToLowerInvariant()));
             Assert.Equal(new[] { "count" }, RegistryHelperA.GetValueNames(m_sKey).Select(s => s.ToLowerInvariant()));
+            // A missing value name is a wrong value name; binary data comes back as its bytes.
+            Assert.Throws<ApplicationException>(() => RegistryHelperA.GetValue(m_sKey, "Missing"));
+            RegistryHelperA.SetValue(m_sKey + @"\Sub", "Bin", new byte[] { 1, 2 });
+            Assert.Equal(new byte[] { 1, 2 }, RegistryHelperA.GetValue(m_sKey + @"\Sub", "Bin"));
 
             RegistryHelperA.DeleteValue(m_sKey + @"\Sub", "Name");
             Assert.Equal("gone", RegistryHelperA.GetValue(m_sKey + @"\Sub", "Name", "gone"));
@@ -177,17 +182,83 @@ namespace Quest.Compare.General.Sys.Tests
             RegistrySearcher registrysearcher = new RegistrySearcher(m_sKey, "(?i)needle|findme");
             List<string> lstHits = new List<string>();
             int nSearched = 0;
-            ManualResetEvent eventCompleted = new ManualResetEvent(false);
             registrysearcher.Matched += (s, e) => { lock (lstHits) lstHits.Add(e.MatchType + ":" + (e.ValueName ?? "").ToLowerInvariant()); };
             registrysearcher.Searching += (s, e) => Interlocked.Increment(ref nSearched);
-            registrysearcher.Completed += (s, e) => eventCompleted.Set();
-            registrysearcher.EnableRaisingEvents = true;
-            Assert.True(eventCompleted.WaitOne(10000));
-            registrysearcher.EnableRaisingEvents = false;
+            Search(registrysearcher);
 
             lstHits.Sort(StringComparer.Ordinal);
             Assert.Equal(new[] { "DataMatch:lines", "DataMatch:plain", "KeyMatch:", "ValueMatch:needlename" }, lstHits);
             Assert.Equal(3, nSearched);
+        }
+
+        private static void Search(RegistrySearcher registrysearcher)
+        {
+            ManualResetEvent eventCompleted = new ManualResetEvent(false);
+            registrysearcher.Completed += (s, e) => eventCompleted.Set();
+            registrysearcher.EnableRaisingEvents = true;
+            Assert.True(eventCompleted.WaitOne(10000));
+            registrysearcher.EnableRaisingEvents = false;
+        }
+
+        /// <summary>
+        /// Called as the Main of a program of its own, with the test's key as its argument: a search
+        /// that its handler stops, a search that meets a deleted subkey and a watch of a missing key.
+        /// </summary>
+        public static void SearchAndWatchThroughTheirFaults(string[] asArgs)
+        {
+            string sKey = asArgs[0];
+            RegistryHelperA.SetValue(sKey + @"\A", "needleName", "needle data", true);
+            RegistryHelperA.CreateKey(sKey + @"\B");
+            try
+            {
+                // The handler runs on the search thread and stops the search at the value-name hit.
+                RegistrySearcher registrysearcher = new RegistrySearcher(sKey + @"\A", "(?i)needle");
+                int nHits = 0;
+                registrysearcher.Matched += (s, e) => { nHits++; registrysearcher.EnableRaisingEvents = false; };
+                Search(registrysearcher);
+                Assert.Equal(1, nHits);
+
+                // Each subkey deletes the other when it is searched, so one is gone when its turn comes.
+                registrysearcher = new RegistrySearcher(sKey, "x");
+                int nSearched = 0;
+                registrysearcher.Searching += (s, e) =>
+                {
+                    if (++nSearched == 2)
+                        RegistryHelperA.DeleteKey(sKey + (e.KeyName.EndsWith("a", StringComparison.OrdinalIgnoreCase) ? @"\B" : @"\A"), true);
+                };
+                Search(registrysearcher);
+                Assert.Equal(2, nSearched);
+
+                RegistryWatcher registrywatcher = new RegistryWatcher(sKey + @"\Nowhere");
+                registrywatcher.EnableRaisingEvents = true;
+                Thread.Sleep(300);
+                registrywatcher.EnableRaisingEvents = false;
+            }
+            finally
+            {
+                RegistryHelperA.DeleteKey(sKey, true);
+            }
+        }
+
+        [Fact]
+        public void SearchAndWatchEndQuietlyOnTheirOwnFaults()
+        {
+            // In a process of its own, an exception that a background thread leaves unhandled ends
+            // the process; the test host's policy would swallow it.
+            string sExe = HostProgram.Write(Path.GetDirectoryName(typeof(RegistryTests).Assembly.Location),
+                "RegistryHost" + Guid.NewGuid().ToString("N"), typeof(RegistryTests).GetMethod("SearchAndWatchThroughTheirFaults"));
+            try
+            {
+                using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + sExe + "\" \"" + m_sKey + "\"") { UseShellExecute = false }))
+                {
+                    Assert.True(process.WaitForExit(30000));
+                    Assert.Equal(0, process.ExitCode);
+                }
+            }
+            finally
+            {
+                File.Delete(sExe);
+            }
         }
 
         [Fact]

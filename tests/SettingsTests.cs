@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using Quest.Compare.General.Sys;
 using Xunit;
 
@@ -55,18 +53,7 @@ namespace Quest.Compare.General.Sys.Tests
         /// </summary>
         private static string WriteSettingsHost(string sFolder)
         {
-            AssemblyBuilder assemblybuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(
-                new AssemblyName("SettingsHost"), AssemblyBuilderAccess.Save, sFolder);
-            ModuleBuilder modulebuilder = assemblybuilder.DefineDynamicModule("SettingsHost", "SettingsHost.exe");
-            TypeBuilder typebuilder = modulebuilder.DefineType("SettingsHost", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-            MethodBuilder methodbuilderMain = typebuilder.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), new[] { typeof(string[]) });
-            ILGenerator ilgenerator = methodbuilderMain.GetILGenerator();
-            ilgenerator.Emit(OpCodes.Call, typeof(SettingsTests).GetMethod("StoreSettings"));
-            ilgenerator.Emit(OpCodes.Ret);
-            typebuilder.CreateType();
-            assemblybuilder.SetEntryPoint(methodbuilderMain);
-            assemblybuilder.Save("SettingsHost.exe");
-            string sExe = Path.Combine(sFolder, "SettingsHost.exe");
+            string sExe = HostProgram.Write(sFolder, "SettingsHost", typeof(SettingsTests).GetMethod("StoreSettings"));
             File.WriteAllText(sExe + ".config", Config);
             return sExe;
         }
