@@ -249,10 +249,11 @@ namespace Quest.Compare.General.Sys.Tests
                 "RegistryHost" + Guid.NewGuid().ToString("N"), typeof(RegistryTests).GetMethod("SearchAndWatchThroughTheirFaults"));
             try
             {
-                using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + sExe + "\" \"" + m_sKey + "\"") { UseShellExecute = false }))
+                using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + sExe + "\" \"" + m_sKey + "\"") { UseShellExecute = false, RedirectStandardError = true }))
                 {
+                    string sError = process.StandardError.ReadToEnd();
                     Assert.True(process.WaitForExit(30000));
-                    Assert.Equal(0, process.ExitCode);
+                    Assert.True(process.ExitCode == 0, sError);
                 }
             }
             finally
