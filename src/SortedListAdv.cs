@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Quest.Compare.General.SysInterfaces;
-using SortedListInd = System.Collections.SortedList;
 
 namespace Quest.Compare.General.Sys
 {
@@ -16,7 +15,7 @@ namespace Quest.Compare.General.Sys
   /// be in between a SortedList.Count-1 value
   /// </summary>
   [Serializable]
-  public class SortedListAdv : SortedListInd, ISortedListAdv
+  public class SortedListAdv : SortedList, ISortedListAdv
   {
     /// <summary>
     /// Finds the key of an occurrence of oValue, where nOrderNumber 0 means the first one. Returns
