@@ -16,7 +16,7 @@ namespace  Quest.Compare.General.Sys
         /// <param name="ioffsetblocksOwner"></param>
         /// <param name="sName"></param>
         public CNSOffsetBlock(ICNSOffsetBlocks ioffsetblocksOwner, string sName) :
-                            this(ioffsetblocksOwner, sName, 0, null)
+                            this(ioffsetblocksOwner, sName, ICNSOffsetBlock_States.None, null)
         {
         }
         public CNSOffsetBlock(ICNSOffsetBlocks ioffsetblocksOwner, 
@@ -32,7 +32,7 @@ namespace  Quest.Compare.General.Sys
 
         private ICNSOffsetBlock m_ioffsetblockParent = null;
 
-        private ICNSOffsetBlock_States m_ioffsetblock_States = 0;
+        private ICNSOffsetBlock_States m_ioffsetblock_States = ICNSOffsetBlock_States.None;
 
         // An additional comment string for the purposes of example in a GUI
         string m_sLabel = string.Empty;

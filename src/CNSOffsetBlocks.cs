@@ -24,7 +24,7 @@ namespace Quest.Compare.General.Sys
       , ICNSOffsetBlock ioffsetblockParent)
     {
       return this.AddBlock(nEndOffset, sName
-        , (ICNSOffsetBlock_States)0, ioffsetblockParent);
+        , ICNSOffsetBlock_States.None, ioffsetblockParent);
     }
 
 

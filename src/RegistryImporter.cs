@@ -76,19 +76,19 @@ namespace Quest.Compare.General.Sys
 					// from the text is the one written.
 					switch (valueType)
 					{
-						case 0: // RegistryValueKind.Unknown
-						case 8: // REG_RESOURCE_LIST
-						case 9: // REG_FULL_RESOURCE_DESCRIPTOR
-						case 10: // REG_RESOURCE_REQUIREMENTS_LIST
-						case 11: // RegistryValueKind.QWord
+						case Win32.REG_NONE:
+						case Win32.REG_RESOURCE_LIST:
+						case Win32.REG_FULL_RESOURCE_DESCRIPTOR:
+						case Win32.REG_RESOURCE_REQUIREMENTS_LIST:
+						case Win32.REG_QWORD:
                             RegistryHelper.SetValue(keyName, valueName, (RegistryValueKind)valueType, ToByteArray(m.Value));
 							break;
-						case 2: // RegistryValueKind.ExpandString
+						case Win32.REG_EXPAND_SZ:
 							// The data is UTF-16LE bytes; a terminating NUL pair is decoded as a
 							// '\0' character and stays in the string.
 							RegistryHelper.SetValue(keyName, valueName, RegistryValueKind.ExpandString, System.Text.Encoding.Unicode.GetString(ToByteArray(m.Value)));
 							break;
-						case 5: // REG_DWORD_BIG_ENDIAN
+						case Win32.REG_DWORD_BIG_ENDIAN:
 						{
 							byte[] data = ToByteArray(m.Value);
 							if (data.Length != sizeof(UInt32))
@@ -98,10 +98,10 @@ namespace Quest.Compare.General.Sys
                             RegistryHelper.SetValue(keyName, valueName, (RegistryValueKind)valueType, dword);
 							break;
 						}
-						case 6: // REG_LINK
+						case Win32.REG_LINK:
 							RegistryHelper.SetValue(keyName, valueName, (RegistryValueKind)valueType, System.Text.Encoding.Unicode.GetString(ToByteArray(m.Value)));
 							break;
-						case 7: // RegistryValueKind.MultiString
+						case Win32.REG_MULTI_SZ:
 							RegistryHelper.SetValue(keyName, valueName, RegistryValueKind.MultiString, ToStringArray(System.Text.Encoding.Unicode.GetChars(ToByteArray(m.Value))));
 							break;
 						default:

@@ -151,8 +151,8 @@ namespace Quest.Compare.General.Sys
 
 				hBaseKey = Win32.GetBaseKey( RegistryHelper.GetBaseKeyName( keyName ) );
 
-				// 0x0010 is KEY_NOTIFY, the only access needed to request change notifications.
-				result = Win32.RegOpenKeyEx( hBaseKey, RegistryHelper.GetSubKeyName( keyName ), 0, 0x0010, out hKey );
+				// KEY_NOTIFY is the only access needed to request change notifications.
+				result = Win32.RegOpenKeyEx( hBaseKey, RegistryHelper.GetSubKeyName( keyName ), 0, Win32.KEY_NOTIFY, out hKey );
 				if( result != 0 )
 				{
 					throw new InvalidOperationException( "Failed to open registry key " + keyName + " - error code " + result );
@@ -166,10 +166,12 @@ namespace Quest.Compare.General.Sys
 
 				while( enableRaisingEvents )
 				{
-					// A notification fires once, so it is re-armed on every pass. 0x000F asks for
+					// A notification fires once, so it is re-armed on every pass. The filter asks for
 					// name, attribute, value and security changes, and true makes the call signal
 					// hEvent instead of blocking.
-					result = Win32.RegNotifyChangeKeyValue( hKey, watchSubtree, 0x000F, hEvent, true );
+					result = Win32.RegNotifyChangeKeyValue( hKey, watchSubtree,
+						Win32.REG_NOTIFY_CHANGE_NAME | Win32.REG_NOTIFY_CHANGE_ATTRIBUTES | Win32.REG_NOTIFY_CHANGE_LAST_SET | Win32.REG_NOTIFY_CHANGE_SECURITY,
+						hEvent, true );
 					if( result != 0 )
 					{
 						throw new InvalidOperationException( "Failed to receive registry key change notification - error code " + result );
@@ -177,8 +179,8 @@ namespace Quest.Compare.General.Sys
 
 					// Thread waits here for Win32.RegNotifyChangeKeyValue to signal hEvent (registry change): ----------------------
 
-					result = Win32.WaitForSingleObject( hEvent, uint.MaxValue );
-					// 0 is WAIT_OBJECT_0, and uint.MaxValue is an infinite wait.
+					result = Win32.WaitForSingleObject( hEvent, Win32.INFINITE );
+					// 0 is WAIT_OBJECT_0.
 					if( result != 0 )
 					{
 						throw new InvalidOperationException( "Failed to wait for event - error code " + result );
