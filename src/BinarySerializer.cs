@@ -120,7 +120,6 @@ namespace Quest.Compare.General.Sys
         public static TType Clone<TType>
                     (TType tType)
         {
-            TType ttypeCloned = default(TType);
             // Create a serializable binary formatter
             MemoryStream streamInMemory = new MemoryStream();
             IFormatter formatterBinary = new BinaryFormatter();
@@ -131,9 +130,7 @@ namespace Quest.Compare.General.Sys
             // Set the file position of the cursor to the first position in the strem
             streamInMemory.Position = 0;
             // Deserialize the object using the custom binder
-            ttypeCloned = (TType)formatterBinary.Deserialize(streamInMemory);
-
-            return (ttypeCloned);
+            return (TType)formatterBinary.Deserialize(streamInMemory);
         }
 
         /// <summary>

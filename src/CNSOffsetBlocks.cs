@@ -87,7 +87,7 @@ namespace Quest.Compare.General.Sys
       if (n == 0)
         return 0;
       else if (n > 0)
-        return ((int)GetKey(n -= 1)) + 1;
+        return ((int)GetKey(n - 1)) + 1;
 
       // -1 means the block is not in this list.
       return -1;
@@ -115,7 +115,7 @@ namespace Quest.Compare.General.Sys
       int n = IndexOfKey(nEndOffset);
       if (n <= 0) return null;
 
-      return (ICNSOffsetBlock)GetByIndex(n -= 1);
+      return (ICNSOffsetBlock)GetByIndex(n - 1);
     }
   }
 }

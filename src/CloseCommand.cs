@@ -12,9 +12,7 @@ namespace Quest.Compare.General.Sys
         /// </summary>
         public override ExecuteResult ExecuteCommand( ICommandQueue icmdqueue )
         {
-            ExecuteResult er = ExecuteResult.CloseCommandQueue;
-
-            return er;
+            return ExecuteResult.CloseCommandQueue;
         }
     }
 }

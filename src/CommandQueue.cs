@@ -614,11 +614,9 @@ namespace Quest.Compare.General.Sys
                 return (ExecuteResult) Int32.MaxValue;
             }
 
-            ExecuteResult executeresult = (ExecuteResult) (-1);
-
             // The command stays at the head of the queue while it runs, so Count is not zero
             // during execution.
-            executeresult = this.ExecuteCommand(this.m_ilogicalcmdSync);
+            ExecuteResult executeresult = this.ExecuteCommand(this.m_ilogicalcmdSync);
 
             return this.DequeueCurrentCommand(executeresult);
         }

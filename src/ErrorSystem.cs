@@ -22,16 +22,16 @@ namespace Quest.Compare.General.Sys
             {
                 System.Diagnostics.Trace.WriteLine( "==Exception==" );
 
-                System.Diagnostics.Trace.TraceError( Convert.ToString( e.Message ) );
-                System.Diagnostics.Trace.TraceError( Convert.ToString( e.Source ) );
-                System.Diagnostics.Trace.TraceError( Convert.ToString( e.StackTrace ) );
+                System.Diagnostics.Trace.TraceError( e.Message );
+                System.Diagnostics.Trace.TraceError( e.Source );
+                System.Diagnostics.Trace.TraceError( e.StackTrace );
 
                 if (e.InnerException != null)
                 {
                     System.Diagnostics.Trace.WriteLine("==Inner Exception==");
-                    System.Diagnostics.Trace.TraceError(Convert.ToString(e.InnerException.Message));
-                    System.Diagnostics.Trace.TraceError(Convert.ToString(e.InnerException.Source));
-                    System.Diagnostics.Trace.TraceError(Convert.ToString(e.InnerException.StackTrace));
+                    System.Diagnostics.Trace.TraceError(e.InnerException.Message);
+                    System.Diagnostics.Trace.TraceError(e.InnerException.Source);
+                    System.Diagnostics.Trace.TraceError(e.InnerException.StackTrace);
                 }
             }
         }

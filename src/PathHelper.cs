@@ -39,9 +39,7 @@ namespace Quest.Compare.General.Sys
                 sParentPath = Path.GetDirectoryName( assembly.Location );
             }
 
-            sParentPath = Path.Combine( sParentPath, sRelativePath );
-            
-            return sParentPath;
+            return Path.Combine( sParentPath, sRelativePath );
         }
 
         public static string Combine( string path1, string path2 )
@@ -59,9 +57,7 @@ namespace Quest.Compare.General.Sys
                 }
             }
 
-            string sFullPath = Path.Combine( path1, path2 );
-            
-            return sFullPath;
+            return Path.Combine( path1, path2 );
         }
 
         /// <summary>
@@ -93,9 +89,7 @@ namespace Quest.Compare.General.Sys
 
 		public static string ReplaceInvalidFileNameChars( string sToProcess, char cReplaceBy )
 		{
-			sToProcess = TextWorker.ReplaceChars( sToProcess, Path.GetInvalidFileNameChars(), new char[]{cReplaceBy} );
-
-			return sToProcess;
+			return TextWorker.ReplaceChars( sToProcess, Path.GetInvalidFileNameChars(), new char[]{cReplaceBy} );
 		}
 
 		/// <summary>
@@ -104,9 +98,7 @@ namespace Quest.Compare.General.Sys
 		/// </summary>
 		public static string GenerateUniqueFilename( string sPrefix, string sPostfix )
 		{
-			string sRes = sPrefix + Guid.NewGuid().ToString("N") + sPostfix;
-
-			return sRes;
+			return sPrefix + Guid.NewGuid().ToString("N") + sPostfix;
 		}
 
 		/// <summary>
@@ -117,9 +109,7 @@ namespace Quest.Compare.General.Sys
 		{
 			int length = Guid.NewGuid().ToString("N").Length;
 
-			sFilename = sFilename.Substring(0, sFilename.Length - length);
-
-			return sFilename;
+			return sFilename.Substring(0, sFilename.Length - length);
 		}
 
 		/// <summary>
@@ -128,9 +118,7 @@ namespace Quest.Compare.General.Sys
 		/// </summary>
 		public static bool Equals( string sPath1, string sPath2 )
 		{
-			bool bRes = string.Equals( sPath1.TrimEnd( Separators ), sPath2.TrimEnd( Separators ), StringComparison.OrdinalIgnoreCase );
-
-			return bRes;
+			return string.Equals( sPath1.TrimEnd( Separators ), sPath2.TrimEnd( Separators ), StringComparison.OrdinalIgnoreCase );
 		}
     }
 }

@@ -10,7 +10,7 @@ namespace Quest.Compare.General.Sys
     /// Command that resets its progress to the start of its intervals before it runs, moves it to
     /// their end after a run that did not fail, and raises Executing at both points.
     /// </summary>
-    public class ProgressiveCommand : SafeCommand, IProgressiveCommand, ISafeCommand, ILogicalCommand, ISynchronizedObj
+    public class ProgressiveCommand : SafeCommand, IProgressiveCommand
     {
         protected CommandExecutingEventHandler m_cmdexecutingeventhndler;
 
@@ -214,7 +214,6 @@ namespace Quest.Compare.General.Sys
         /// <param name="e">参数</param>
         public virtual ExecuteResult RaiseExecuting(CommandExecutingEventArgs e)
         {
-            ExecuteResult expres = ExecuteResult.NeedContinue;
             CommandExecutingEventHandler handler = null;
             if (this.IsSynchronized)
                 Monitor.Enter(this.SyncRoot);
@@ -252,7 +251,7 @@ namespace Quest.Compare.General.Sys
                 {
                 }
             }
-            return expres;
+            return ExecuteResult.NeedContinue;
         }
 
         protected virtual void RaiseExecuting(object sender, CommandExecutingEventArgs e)

@@ -13,10 +13,9 @@ namespace Quest.Compare.General.Sys
     /// <param name="ValueName">required value name</param>
     public static object GetValue(string Key, string ValueName)
     {
-      RegistryKey reg = null;
       // Key must look like "HKEY_CURRENT_USER\Sub\Path"; the text before the first backslash picks
       // the hive.
-      reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key));
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key));
 
       if(reg == null)
       {
@@ -52,8 +51,7 @@ namespace Quest.Compare.General.Sys
     /// <param name="defValue">a default value</param>
     public static object GetValue(string Key, string ValueName, object defValue)
     {
-      RegistryKey reg = null;
-      reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key));
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key));
       if(reg == null)
       {
         throw new ApplicationException("Wrong registry key '" + Key + "'");
@@ -72,11 +70,10 @@ namespace Quest.Compare.General.Sys
     /// <param name="Value">value</param>
     public static void SetValue(string Key, string ValueName, object Value, bool CreateKey)
     {
-      RegistryKey reg = null;
       // The hive is opened twice here: regBase is kept for creating the sub key and the second
       // lookup is used for the write.
       RegistryKey regBase = ConvertStringToRegistryKey(baseKey(Key));
-      reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), true);
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), true);
       if(reg == null)
       {
         if(CreateKey)
@@ -112,8 +109,7 @@ namespace Quest.Compare.General.Sys
 
     public static void CreateKey(string Key)
     {
-      RegistryKey reg = null;
-      reg = ConvertStringToRegistryKey(baseKey(Key));
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key));
       reg.CreateSubKey(subKey(Key)).Close();
     }
 
@@ -123,8 +119,7 @@ namespace Quest.Compare.General.Sys
     /// </summary>
     public static void DeleteKey(string Key, bool IsDeleteSubTree)
     {
-      RegistryKey reg = null;
-      reg = ConvertStringToRegistryKey(baseKey(Key));
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key));
       if (IsDeleteSubTree)
       {
         reg.DeleteSubKeyTree(subKey(Key));
@@ -138,8 +133,7 @@ namespace Quest.Compare.General.Sys
 
     public static bool KeyExists(string Key)
     {
-      RegistryKey reg = null;
-      reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), false);
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), false);
  
       if(reg != null)
       {		
@@ -151,8 +145,7 @@ namespace Quest.Compare.General.Sys
 
     public static void DeleteValue(string Key, string ValueName)
     {
-      RegistryKey reg = null;
-      reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), true);
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), true);
       reg.DeleteValue(ValueName);
       reg.Close();
     }
@@ -178,8 +171,7 @@ namespace Quest.Compare.General.Sys
 
     public static string[] GetSubKeyNames(string Key)
     {
-      RegistryKey reg = null;
-      reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), false);
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), false);
       string[] names = reg.GetSubKeyNames();
       reg.Close();
 
@@ -188,8 +180,7 @@ namespace Quest.Compare.General.Sys
 
     public static string[] GetValueNames(string Key)
     {
-      RegistryKey reg = null;
-      reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), false);
+      RegistryKey reg = ConvertStringToRegistryKey(baseKey(Key)).OpenSubKey(subKey(Key), false);
       string[] names = reg.GetValueNames();
       reg.Close();
 

@@ -34,9 +34,6 @@ namespace Quest.Compare.General.Sys
             anLCSFirst = null;
             anLCSSecond = null;
 
-            _ = AssertConfig.SwitchOn;
-            _ = AssertConfig.SwitchOn;
-
             // 初始化d,e
             int d = abyteFirst.Length / nItemSize;
             int e = abyteSecond.Length / nItemSize;
@@ -175,9 +172,6 @@ namespace Quest.Compare.General.Sys
             anLCSFirst = null;
             anLCSSecond = null;
 
-            _ = AssertConfig.SwitchOn;
-            _ = AssertConfig.SwitchOn;
-
             // 初始化d,e
             int d = sFirst.Length / nItemSize;
             int e = sSecond.Length / nItemSize;
@@ -305,9 +299,6 @@ namespace Quest.Compare.General.Sys
         {
             anLCSFirst = null;
             anLCSSecond = null;
-
-            _ = AssertConfig.SwitchOn;
-            _ = AssertConfig.SwitchOn;
 
             // 初始化d,e
             long d = streamFirst.Length / nItemSize;

@@ -260,9 +260,7 @@ namespace Quest.Compare.General.Sys
 
             // A "]" inside the name is doubled, the way SQL Server escapes it inside brackets. For
             // example, a]b becomes [a]]b].
-            string sAnswer = "[" + Name.Replace("]", "]]") + "]"; ;
-
-            return (sAnswer);
+            return ("[" + Name.Replace("]", "]]") + "]");
         }
 
         public static string IntToSortable(int nValue, int nLength)
@@ -290,7 +288,7 @@ namespace Quest.Compare.General.Sys
             for (int ct = 1; ct < nLength; ct++)
             {
                 // Zero is below every power, so (0, 3) gives "000".
-                if (nValue < Math.Pow((double)10, (double)(ct)))
+                if (nValue < Math.Pow(10, ct))
                     sValue = chAdd + sValue;
             }
 
@@ -1056,10 +1054,9 @@ namespace Quest.Compare.General.Sys
             }
 
             // Remove the substring that must be replaced
-            string sLine = null;
             // The length never goes past the window end, so a full-length line is returned when no
             // cut is needed.
-            sLine = sText.Substring(nStartPos, 
+            string sLine = sText.Substring(nStartPos, 
                 nMinimumLength <= nSubstrEndAbsolute - nStartPos + 1 ?
                     nMinimumLength
                     : nSubstrEndAbsolute - nStartPos + 1
