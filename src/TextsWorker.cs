@@ -593,9 +593,8 @@ namespace Quest.Compare.General.Sys
 
             int nCharsMinimumEstimate = 32;
 
-            // This is (prefix + postfix + nRoundBase), with the low nRoundBase bits cleared... no:
-            // shifting left then right by nRoundBase keeps the value unless high bits overflow, so
-            // the result is the plain sum whenever it is small.
+            // This is prefix + postfix + nRoundBase: shifting left then right by nRoundBase keeps
+            // the sum unless its high bits overflow.
             int nMinimumBase =
                 (sFirstPrefix.Length + 
                 sDivisionPostfix.Length +
@@ -615,27 +614,27 @@ namespace Quest.Compare.General.Sys
             // Each byte becomes two hex digits, because Marshal.SizeOf(byte) is 1. This is only a
             // capacity estimate for the StringBuilder.
             nOutCharsCount      = nOutCharsCount + (2 * Marshal.SizeOf(typeof(byte)) * bytes.Length); // two hexadecimal digits per byte
-            int nOutParameter1  = nOutWidthLimit - sDivisionPostfix.Length; // don't allow to append on the end of line
-            if (nOutParameter1 < nCharsMinimumEstimate) nOutParameter1 = nCharsMinimumEstimate;
-            // nOutParameter2 is the number of bytes on each later line: half the usable width,
+            int nMultilinesWidthLimit  = nOutWidthLimit - sDivisionPostfix.Length; // don't allow to append on the end of line
+            if (nMultilinesWidthLimit < nCharsMinimumEstimate) nMultilinesWidthLimit = nCharsMinimumEstimate;
+            // nLineBytesCount is the number of bytes on each later line: half the usable width,
             // rounded down to a multiple of 2^nRoundBase. For example, a width of 100 with no
             // postfix and nRoundBase 3 gives 50, which becomes 48.
-            int nOutParameter2  = (nOutParameter1/(2*Marshal.SizeOf(typeof(byte))));
-            nOutParameter2 = (nOutParameter2 >> nRoundBase) << nRoundBase;
+            int nLineBytesCount  = (nMultilinesWidthLimit/(2*Marshal.SizeOf(typeof(byte))));
+            nLineBytesCount = (nLineBytesCount >> nRoundBase) << nRoundBase;
             // A width too narrow for one rounded block still gets one block a line.
-            if (nOutParameter2 == 0) nOutParameter2 = 1 << nRoundBase;
+            if (nLineBytesCount == 0) nLineBytesCount = 1 << nRoundBase;
             // The first line holds nFirstRawDifference bytes more or fewer than the later lines.
             // It is raised to at least the bytes that nCharsMinimumEstimate hex digits hold.
-            int nOutParameter3  = nOutParameter2 + nFirstRawDifference;
+            int nFirstLineBytesCount  = nLineBytesCount + nFirstRawDifference;
             int nBytesMinimumEstimate = nCharsMinimumEstimate/(2*Marshal.SizeOf(typeof(byte)));
-            if (nOutParameter3 < nBytesMinimumEstimate) nOutParameter3 = nBytesMinimumEstimate;
+            if (nFirstLineBytesCount < nBytesMinimumEstimate) nFirstLineBytesCount = nBytesMinimumEstimate;
             // This is an estimate of one postfix per line break, never fewer than none when the
             // data is short.
-            nOutCharsCount      = nOutCharsCount + (Math.Max(0, (bytes.Length - nOutParameter3)/nOutParameter2 + 1) * sDivisionPostfix.Length);
+            nOutCharsCount      = nOutCharsCount + (Math.Max(0, (bytes.Length - nFirstLineBytesCount)/nLineBytesCount + 1) * sDivisionPostfix.Length);
             StringBuilder sb = new StringBuilder(sFirstPrefix, nOutCharsCount);
             // BytesToHexString is given an inclusive last index, so the first chunk covers bytes 0
-            // to nOutParameter3-1.
-            int ct = nOutParameter3 - 1;
+            // to nFirstLineBytesCount-1.
+            int ct = nFirstLineBytesCount - 1;
             sb.Append(ConvertHelper.BytesToHexString(bytes, false, 0, ct));
             ct++;
             // Each later line starts with the postfix and the line break, so no line ends with a
@@ -643,8 +642,8 @@ namespace Quest.Compare.General.Sys
             while (ct < bytes.Length)
             {
                 sb.Append(sEndLine);
-                sb.Append(ConvertHelper.BytesToHexString(bytes, false, ct, ct + nOutParameter2 - 1));
-                ct = ct + nOutParameter2;
+                sb.Append(ConvertHelper.BytesToHexString(bytes, false, ct, ct + nLineBytesCount - 1));
+                ct = ct + nLineBytesCount;
             }
             return (sb.ToString());
         }
