@@ -98,7 +98,7 @@ namespace Quest.Compare.General.Sys
                 // when the array holds more than one item, otherwise null. For example, with 3
                 // delegates and params {a, b}, the third task gets a; with params {a}, the second
                 // task gets null.
-                object nParam = nCount < m_aoParams.Length
+                object oParam = nCount < m_aoParams.Length
                     ? m_aoParams[nCount]
                     : (m_aoParams.Length > 1 ? m_aoParams[0] : null);
 
@@ -110,7 +110,7 @@ namespace Quest.Compare.General.Sys
                     this.m_alResults.Add(null);
                     this.m_alErrors.Add(null);
                     tphStart.BeginInvoke(
-                        (PoolThreadProcedure)adgl[nCount], nParam,
+                        (PoolThreadProcedure)adgl[nCount], oParam,
                         new AsyncCallback(ThreadEndCallback), nCount);
                 }
                 catch
@@ -253,22 +253,22 @@ namespace Quest.Compare.General.Sys
             AsyncResult ares = (AsyncResult)iasyncres;
             ThreadProcHandler tph = (ThreadProcHandler)ares.AsyncDelegate;
             // AsyncState holds the task index given to BeginInvoke.
-            int t = (int)ares.AsyncState;
+            int nIndex = (int)ares.AsyncState;
 
-            object o = null;
+            object oResult = null;
             try
             {
                 // This line will rethrow any exceptions that occurred on 
                 // the thread that executed the procedure
-                o = tph.EndInvoke(iasyncres);
+                oResult = tph.EndInvoke(iasyncres);
             }
             catch (Exception exc)
             {
-                this.m_alErrors[t] = exc;
+                this.m_alErrors[nIndex] = exc;
             }
 
 
-            this.m_alResults[t] = o;
+            this.m_alResults[nIndex] = oResult;
         }
     }
 

@@ -59,10 +59,10 @@ namespace Quest.Compare.General.Sys
 			// Делаем папку лога
 			try
 			{
-				string fullfilename = Path.GetDirectoryName(FullName);
-				if (false == Directory.Exists(fullfilename))
+				string sDirectory = Path.GetDirectoryName(FullName);
+				if (false == Directory.Exists(sDirectory))
 				{
-					Directory.CreateDirectory(fullfilename);
+					Directory.CreateDirectory(sDirectory);
 				}
 			}
 			catch (Exception)

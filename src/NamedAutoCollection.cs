@@ -99,8 +99,7 @@ namespace Quest.Compare.General.Sys
     }
 
     /// <summary>
-    /// The name entry is removed by Name, while GetByName and ContainsName look entries up by their
-    /// argument sFullName.
+    /// The name entry is removed by Name, the key that GetByName and ContainsName look up.
     /// </summary>
     public override void Remove(object key)
     {
@@ -119,12 +118,12 @@ namespace Quest.Compare.General.Sys
     /// <summary>
     /// Method returns an object from the ItemsAutoCollection table by its name
     /// </summary>
-    /// <param name="sFullName">String type name of the required object</param>
+    /// <param name="sName">Name of the required object</param>
     /// <returns>Reference to the required IID object</returns>
-    public virtual IIDObj GetByName(string sFullName)
+    public virtual IIDObj GetByName(string sName)
     {
       // An unknown name throws, because the null lookup result cannot be cast to int.
-      int nIndex = (int)m_hashtableNames[sFullName];
+      int nIndex = (int)m_hashtableNames[sName];
       return (IIDObj)this[nIndex];
     }
 
@@ -132,11 +131,11 @@ namespace Quest.Compare.General.Sys
     /// Method returns boolean value 'true' if the NamedAutoCollection
     /// contains an item with given key otherwise returns 'false'
     /// </summary>
-    /// <param name="sFullName">String type name of the required object</param>
+    /// <param name="sName">Name of the required object</param>
     /// <returns>'true' if an item with the given name exists</returns>
-    public virtual bool ContainsName(string sFullName)
+    public virtual bool ContainsName(string sName)
     {
-      return m_hashtableNames.ContainsKey(sFullName);
+      return m_hashtableNames.ContainsKey(sName);
     }
     #endregion
   }

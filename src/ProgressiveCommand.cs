@@ -83,7 +83,7 @@ namespace Quest.Compare.General.Sys
         public override ExecuteResult ExecuteCommand(ICommandQueue icmdqueue)
         {
             ICommandProgress progress = this.GetProgress();
-            Interval indeInterval = null;
+            Interval indexInterval = null;
             Interval stepInterval = null;
             ExecuteResult expResult = ExecuteResult.Failed;
             // An exception from the command goes to the state, not to the caller; the result then
@@ -92,8 +92,8 @@ namespace Quest.Compare.General.Sys
             {
                 if (null != progress)
                 {
-                    indeInterval = progress.GetIndexInterval();
-                    progress.SetCurrentIndex(indeInterval.Begin);
+                    indexInterval = progress.GetIndexInterval();
+                    progress.SetCurrentIndex(indexInterval.Begin);
                     stepInterval = progress.GetStepInterval();
                     progress.SetCurrentStep(stepInterval.Begin);
                 }
@@ -113,8 +113,8 @@ namespace Quest.Compare.General.Sys
             {
                 if (null != progress && ExecuteResult.Failed != expResult)
                 {
-                    indeInterval = progress.GetIndexInterval();
-                    progress.SetCurrentIndex(indeInterval.End);
+                    indexInterval = progress.GetIndexInterval();
+                    progress.SetCurrentIndex(indexInterval.End);
                     stepInterval = progress.GetStepInterval();
                     progress.SetCurrentStep(stepInterval.End);
                 }

@@ -3,7 +3,7 @@ using Microsoft.Win32;
 
 namespace Quest.Compare.General.Sys
 {
-  	/// <summary> The RegistryHelper class </summary>
+  	/// <summary> Reads and writes registry keys and values given by their full key text </summary>
   public class RegistryHelperA
   {
     /// <summary> 

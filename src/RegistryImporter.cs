@@ -283,8 +283,8 @@ namespace Quest.Compare.General.Sys
 			try
 			{
 				// UTF-16 little-endian is the default; a byte order mark in the file overrides it.
-				using( StreamReader a_reader = new StreamReader(fileName, new System.Text.UnicodeEncoding(), true) )
-					Import(a_reader.ReadToEnd());
+				using( StreamReader streamReader = new StreamReader(fileName, new System.Text.UnicodeEncoding(), true) )
+					Import(streamReader.ReadToEnd());
 			}
 			catch (RegHelperException)
 			{				

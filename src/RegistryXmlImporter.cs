@@ -60,7 +60,7 @@ namespace Quest.Compare.General.Sys
 				RegistryWrapper.Trace("Importing key " + keyName);
 
 			// Create the key and open it
-			RegistryKey keyKey = RegistryHelper.CreateKey(keyName);
+			RegistryKey registryKey = RegistryHelper.CreateKey(keyName);
 
 			// Select values
 			xnl = xmlElement.SelectNodes("value");
@@ -71,8 +71,8 @@ namespace Quest.Compare.General.Sys
 				// The handle is opened only when the key has values, and with set-value access
 				// only.
 				uint hKey = Win32.OpenKey(
-					Win32.GetBaseKey(RegistryHelper.GetBaseKeyName(keyKey.Name)),
-					RegistryHelper.GetSubKeyName(keyKey.Name),
+					Win32.GetBaseKey(RegistryHelper.GetBaseKeyName(registryKey.Name)),
+					RegistryHelper.GetSubKeyName(registryKey.Name),
 					Win32.KEY_SET_VALUE);
 
 				// Import values
@@ -88,7 +88,7 @@ namespace Quest.Compare.General.Sys
 					Win32.CloseKey(hKey);
 				}
 			}		
-			keyKey.Close();
+			registryKey.Close();
 		}
 
 		//---------------------------------------------------------

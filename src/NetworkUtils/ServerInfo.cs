@@ -281,14 +281,14 @@ namespace Quest.Compare.General.Sys.NetworkUtils
                 // first spelling found is kept.
                 foreach (string group in groups)
                 {
-                    string[] sgroups = ServerInfo.GetRegisteredServers(group);
+                    string[] servers = ServerInfo.GetRegisteredServers(group);
 
-                    foreach (string sgroup in sgroups)
+                    foreach (string server in servers)
                     {
                         bool found = false;
-                        foreach (string ss in al)
+                        foreach (string known in al)
                         {
-                            if (ss.ToLower() == sgroup.ToLower())
+                            if (known.ToLower() == server.ToLower())
                             {
                                 found = true;
                                 break;
@@ -296,7 +296,7 @@ namespace Quest.Compare.General.Sys.NetworkUtils
                         }
                         if (!found)
                         {
-                            al.Add(sgroup);
+                            al.Add(server);
                         }
                     }
                 }
