@@ -25,7 +25,7 @@ namespace Quest.Compare.General.Sys.Example
 
         public static void Main()
         {
-            // Job 1: a command queue on its worker thread.
+            // A command queue on its worker thread.
             using (CommandQueue cmdqueue = new CommandQueue("example"))
             {
                 ManualResetEvent eventEmpty = new ManualResetEvent(false);
@@ -38,16 +38,16 @@ namespace Quest.Compare.General.Sys.Example
                 Console.WriteLine("state: " + cmd.GetState().GetType().Name);
             }
 
-            // Job 12: edit distance of two strings.
+            // Edit distance of two strings.
             int[] anFirst, anSecond;
             string sFirst = "kitten", sSecond = "sitting";
             int nDistance = StrCompareByWagner.Compare(ref sFirst, ref sSecond, 1, out anFirst, out anSecond);
             Console.WriteLine("distance kitten/sitting: " + nDistance);
 
-            // Job 14: sizes as text.
+            // Sizes as text.
             Console.WriteLine("3 MB as text: " + TextWorker.IntToKbOrMb(3 * 1024 * 1024));
 
-            // Jobs 16, 17 and 19: a key written by its text, read with its raw type and exported.
+            // A key written by its text, read with its raw type and exported.
             string sKey = @"HKEY_CURRENT_USER\Software\QuestSysExample";
             RegistryHelperA.SetValue(sKey, "Greeting", "hello", true);
             int nType;
@@ -56,7 +56,7 @@ namespace Quest.Compare.General.Sys.Example
                 Console.WriteLine("exported: " + RegistryXmlExporter.Export(registryKey));
             RegistryHelperA.DeleteKey(sKey, true);
 
-            // Job 10: the error text with its level headers.
+            // The error text with its level headers.
             Console.WriteLine(ErrorSystem.GetFullExceptionText(new InvalidOperationException("outer", new Exception("inner"))));
         }
     }
