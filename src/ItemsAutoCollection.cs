@@ -74,7 +74,7 @@ namespace Quest.Compare.General.Sys
         throw new ArgumentException("Parameter has to be Element or one derived from", "oValue");
 
       // The new ID is stored in the element and also returned.
-      return oElemValue.SetID((int)base.Add(oElemValue));
+      return oElemValue.SetID(base.Add(oElemValue));
     }
 
     /// <summary>

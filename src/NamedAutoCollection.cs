@@ -84,7 +84,7 @@ namespace Quest.Compare.General.Sys
       if(elem == null)
         throw new ArgumentException("Parameter has to be Element or one derived from", "oValue");
       
-      int nID = elem.SetID((int)base.Add(elem));
+      int nID = elem.SetID(base.Add(elem));
       m_hashtableNames[elem.Name] = nID;
       return nID;
     }

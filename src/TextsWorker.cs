@@ -167,16 +167,10 @@ namespace Quest.Compare.General.Sys
             }
 
             MatchCollection mc = rie.Matches(sText);
-            int drt;
             // Only the named "match" group is recorded. Every other alternative matches just so
             // that its text is skipped.
             foreach (Match m in mc) // Common anti-commenting loop
             {
-
-                // Find all groups
-                for (drt = 0; m.Groups[drt].Length != 0; drt++)
-                { }
-
                 // Save non-commented functions and their order
                 if (m.Groups["match"].Success
                     && (m.Groups["match"].Value.Length != 0)
