@@ -310,8 +310,10 @@ namespace Quest.Compare.General.Sys.Stubs
                     Thread.Sleep(PollMilliseconds);
                     if (Snapshot(keyhandle.Open(), bWatchSubtree != 0) != sBefore)
                     {
-                        if (eventwaithandle != null)
-                            eventwaithandle.Set();
+                        // Under the lock of CloseHandle: a key or event closed meanwhile gets no signal.
+                        lock (s_oLock)
+                            if (eventwaithandle != null && Handle(hKey) == keyhandle && Event(hEvent) == eventwaithandle)
+                                eventwaithandle.Set();
                         return;
                     }
                 }
